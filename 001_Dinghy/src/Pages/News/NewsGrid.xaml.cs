@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using Dinghy.Common;
+using Dinghy.Models;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Dinghy.Pages.News
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class NewsGrid : ContentView
+    {
+        private readonly DockProvider _dock;
+
+        public NewsGrid()
+        {
+            _dock = new DockProvider();
+
+            InitializeComponent();
+
+            BindingContext = this;
+
+            // Runs after InitializeComponent because AddElementsToView fills the News layout,
+            // which InitializeComponent creates.
+            GetNews();
+        }
+
+        /// <summary>
+        /// async void: the constructor does not wait for this, so the grid is filled only after the
+        /// fetch completes.
+        /// </summary>
+        public async void GetNews()
+        {
+            List<NewsObject> news = (await _dock.GetNews()).Items;
+            Grid grid = CreateGrid(news.Count);
+            AddElementsToView(news, grid);
+        }
+
+        private void AddElementsToView(List<NewsObject> news, Grid grid)
+        {
+            int i = 0;
+
+            foreach (var item in news)
+            {
+                string header = item.Header;
+                string img = item.Img;
+                DateTime timePublished = item.TimePublished;
+                string content = item.Content;
+                string webSiteLink = item.WebSiteLink;
+
+                StackLayout stackLayout = new StackLayout {VerticalOptions = LayoutOptions.Center};
+                stackLayout.Children.Add(new NewsElement(header, img, timePublished, content, webSiteLink));
+
+                // Two items per row, filled left to right. For example, i = 5 gives row 2 (5 / 2)
+                // and column 1 (5 % 2).
+                int xCord = (i / 2);
+                int yCord = (i % 2);
+
+                // Grid.Children.Add takes the column before the row, so yCord is the column and
+                // xCord is the row.
+                grid.Children.Add(stackLayout, yCord, xCord);
+                this.News.Children.Add(grid);
+
+                i++;
+            }
+        }
+
+        private Grid CreateGrid(int length)
+        {
+            Grid grid = new Grid();
+
+            // One Auto row per pair of items. For example, 4 items give 2 rows.
+            for (int i = 0; i < length / 2; i++)
+            {
+                grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            }
+            
+            grid.ColumnDefinitions.Add(new ColumnDefinition());
+            grid.ColumnDefinitions.Add(new ColumnDefinition());
+
+            return grid;
+        }
+    }
+}
