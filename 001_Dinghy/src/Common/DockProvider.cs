@@ -67,12 +67,12 @@ namespace Dinghy.Common
         /// </summary>
         private static UserProfile _defaultUserProfile = new UserProfile
         {
-            houseType = HousingTypeEnum.apartment,
-            houseSize = HousingSizeEnum.large,
+            houseType = HousingTypeEnum.Apartment,
+            houseSize = HousingSizeEnum.Large,
             numberOfResidents = 0,
             heating = new HeatingOptions(),
-            mainHeating = HeatingTypeEnum.electricSeperate,
-            cooking = CookingTypeEnum.ElectricOther,
+            mainHeating = HeatingTypeEnum.ElectricRadiators,
+            cooking = CookingTypeEnum.Electricity,
             numberOfElCars = 0,
             hasSolarPanels = false
         };
@@ -86,7 +86,7 @@ namespace Dinghy.Common
 
         public DockProvider()
         {
-            ApiBase = new Uri("https://dock-api.example/api");
+            ApiBase = new Uri(Settings.DockApiBase);
             SetupApiRoutes();
         }
 

@@ -59,7 +59,7 @@ namespace Dinghy.Common
 
         public MarketUserProvider()
         {
-            MarketUserApiBase = new Uri("https://marketuser-api.example/api");
+            MarketUserApiBase = new Uri(Helpers.Settings.MarketUserApiBase);
             SetupApiRoutes();
         }
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Dinghy.Api;
 using Dinghy.Common;
 using Dinghy.Enums;
 using Dinghy.Models;

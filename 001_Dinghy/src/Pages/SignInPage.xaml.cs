@@ -74,7 +74,7 @@ namespace Dinghy.Pages
             }
         }
 
-        async Task OnSignInSignOut(object sender, EventArgs e)
+        async void OnSignInSignOut(object sender, EventArgs e)
         {
             try
             {

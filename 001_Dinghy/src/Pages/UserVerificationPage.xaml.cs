@@ -112,7 +112,7 @@ namespace Dinghy.Pages
 			GASCall.Track_User_Timing("Server call", time, "Log in request");
 		}
 
-		public async Task SubmitCode(object sender, EventArgs eventArgs)
+		public async void SubmitCode(object sender, EventArgs eventArgs)
 		{
 			// The stopwatch runs from the first submit until a token response, so the logged
 			// timing covers both server calls.

@@ -1,9 +1,6 @@
 using Dinghy.Converters;
-using Dinghy.CustomControls;
-using Dinghy.CustomControls.Charts.Size;
 using Dinghy.Models;
 using Dinghy.Resx;
-using Dinghy.Utils;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Extensions;

@@ -37,8 +37,8 @@ namespace Dinghy.Pages.Onboarding
             var houseTypeSelected = TypeSelected.GetSelectedElement();
             var houseSizeSelected = SizeSelected.GetSelectedElement();
             var numLivingSelected = NumSelected.GetSelectedElement();
-            // Undefined means no choice was made; any single missing choice blocks navigation.
-            if(houseTypeSelected == Models.HousingTypeEnum.Undefined || houseSizeSelected == Models.HousingSizeEnum.Undefined || numLivingSelected == Models.NumberEnum.Undefined)
+            // Empty means no choice was made; any single missing choice blocks navigation.
+            if(houseTypeSelected == Models.HousingTypeEnum.Empty || houseSizeSelected == Models.HousingSizeEnum.Empty || numLivingSelected == Models.NumberEnum.Empty)
             {
                 ErrorMessage = Resx.AppResources.EnterAllFieldsError;
                 return;

@@ -59,7 +59,7 @@ namespace Dinghy.Pages.Onboarding
         async void NextOnboarding(object sender, EventArgs e)
         {
             var onBoardingHeatningSelected = MainHeatingSelected.GetSelectedElement();
-            if (onBoardingHeatningSelected == HeatingTypeEnum.NONE)
+            if (onBoardingHeatningSelected == HeatingTypeEnum.Empty)
             {
                 // User has not selected a heating option
                 ErrorMessage = AppResources.EnterAllFieldsError;

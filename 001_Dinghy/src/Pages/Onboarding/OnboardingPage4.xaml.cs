@@ -62,10 +62,10 @@ namespace Dinghy.Pages.Onboarding
                 var selectedSolarPanel = SolarPanelSelected.GetSelectedElement();
                 var selectedCooking = CookingSelected.GetSelectedElement();
 
-                // None means the question is unanswered; return before anything is tracked or
+                // Empty means the question is unanswered; return before anything is tracked or
                 // saved.
-                if (selectedCooking == CookingTypeEnum.None || selectedElCars == NumberEnum.None ||
-                    selectedSolarPanel == YesNoEnum.None)
+                if (selectedCooking == CookingTypeEnum.Empty || selectedElCars == NumberEnum.Empty ||
+                    selectedSolarPanel == YesNoEnum.Empty)
                 {
                     ErrorMessage = Resx.AppResources.EnterAllFieldsError;
                     return;

@@ -8,7 +8,6 @@ using Dinghy.Resx;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static Dinghy.Models.DataStatus;
-using static Dinghy.Utils.ColourTheme;
 
 namespace Dinghy.Pages.Partials
 {
@@ -85,7 +84,7 @@ namespace Dinghy.Pages.Partials
 		    CreateGridAndAddToView(response);
 		}
 
-		private void CreateGridAndAddToView(Response<Breakdown> breakdown)
+		private void CreateGridAndAddToView(Response<Models.Breakdown> breakdown)
 		{
 			if (breakdown.IsSuccessful)
 			{
@@ -101,9 +100,9 @@ namespace Dinghy.Pages.Partials
 			else
 			{
 				IsError = true;
-				// The number shown before the message is the hash code of the data status, so the
+				// The number shown before the message is the hash code of the HTTP status, so the
 				// message tells failure kinds apart.
-				ErrorMessage = breakdown.DataStatus.GetHashCode() + ": " + AppResources.BreakdownError;
+				ErrorMessage = breakdown.StatusCode.GetHashCode() + ": " + AppResources.BreakdownError;
 				IsRequesting = false;
 			}
 		}

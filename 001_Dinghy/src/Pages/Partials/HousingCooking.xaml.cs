@@ -35,11 +35,11 @@ namespace Dinghy.Pages.Partials
         {
             switch (cookingType)
             {
-                case CookingTypeEnum.POWER:
+                case CookingTypeEnum.Electricity:
                     Power.BackgroundColor = Color.White;
                     PowerLabel.TextColor = DinghyColors.ChooserText;
                     break;
-                case CookingTypeEnum.GAS:
+                case CookingTypeEnum.Gas:
                     Gas.BackgroundColor = Color.White;
                     GasLabel.TextColor = DinghyColors.ChooserText;
                     break;
@@ -60,11 +60,11 @@ namespace Dinghy.Pages.Partials
         {
             switch (_selectedElement)
             {
-                case CookingTypeEnum.POWER:
+                case CookingTypeEnum.Electricity:
                     Power.BackgroundColor = DinghyColors.TransparentBlue;
                     PowerLabel.TextColor = Color.White;
                     break;
-                case CookingTypeEnum.GAS:
+                case CookingTypeEnum.Gas:
                     Gas.BackgroundColor = DinghyColors.TransparentBlue;
                     GasLabel.TextColor = Color.White;
                     break;
@@ -76,20 +76,20 @@ namespace Dinghy.Pages.Partials
         private void SelectPower(object sender, EventArgs e)
         {
             // Tapping the chosen option again keeps it selected; a tap never clears the choice.
-            if (_selectedElement == CookingTypeEnum.POWER)
+            if (_selectedElement == CookingTypeEnum.Electricity)
                 return;
 
             DeSelectAll();
-            SetSelectedElement(CookingTypeEnum.POWER);
+            SetSelectedElement(CookingTypeEnum.Electricity);
         }
 
         private void SelectGas(object sender, EventArgs e)
         {
-            if (_selectedElement == CookingTypeEnum.GAS)
+            if (_selectedElement == CookingTypeEnum.Gas)
                 return;
 
             DeSelectAll();
-            SetSelectedElement(CookingTypeEnum.GAS);
+            SetSelectedElement(CookingTypeEnum.Gas);
         }
     }
 }

@@ -11,9 +11,9 @@ namespace Dinghy.Pages.Partials
     public partial class HousingElCars : StackLayout
     {
         /// <summary>
-        /// None means no tile is highlighted, matching the initial XAML colours.
+        /// Empty means no tile is highlighted, matching the initial XAML colours.
         /// </summary>
-        private NumberEnum _selectedElement = NumberEnum.None;
+        private NumberEnum _selectedElement = NumberEnum.Empty;
         private string _howManyHeader;
 
         public HousingElCars()
@@ -66,7 +66,7 @@ namespace Dinghy.Pages.Partials
                     this.FourLabel.TextColor = DinghyColors.ChooserText;
                     break;
             }
-            // The field is updated after painting. For NumberEnum.None no case matches, so no tile
+            // The field is updated after painting. For NumberEnum.Empty no case matches, so no tile
             // changes, but the field still becomes None.
             _selectedElement = num;
         }

@@ -66,21 +66,21 @@ namespace Dinghy.Pages.Partials
         }
 
         /// <summary>
-        /// Rebuilt from scratch on each call. NONE is always false, so it reads as disabled and is
+        /// Rebuilt from scratch on each call. Empty is always false, so it reads as disabled and is
         /// sent to DisableElement, whose switch has no case for it.
         /// </summary>
         private void SetOptionsDictionary(HeatingOptions heating){
             _optionsDict = new Dictionary<HeatingTypeEnum, bool>
             {
-                {HeatingTypeEnum.NONE, false},
-                {HeatingTypeEnum.HEATING_ELECTRIC_RADIATORS, heating.ElectricRadiators},
-                {HeatingTypeEnum.HEATING_CABLES, heating.HeatingCables},
-                {HeatingTypeEnum.DISTRICT_HEATING, heating.DistrictHeating},
-                {HeatingTypeEnum.HEAT_PUMP, heating.HeatPump},
-                {HeatingTypeEnum.WOOD_BURNING_STOVE, heating.WoodBurningStove},
-                {HeatingTypeEnum.GAS_FIREPLACE, heating.GasFireplace},
-                {HeatingTypeEnum.PELLET_STOVE, heating.PelletStove},
-                {HeatingTypeEnum.OIL_FURNACES, heating.OilFurnaces},
+                {HeatingTypeEnum.Empty, false},
+                {HeatingTypeEnum.ElectricRadiators, heating.ElectricRadiators},
+                {HeatingTypeEnum.HeatingCables, heating.HeatingCables},
+                {HeatingTypeEnum.DistrictHeating, heating.DistrictHeating},
+                {HeatingTypeEnum.HeatPump, heating.HeatPump},
+                {HeatingTypeEnum.WoodBurningStove, heating.WoodBurningStove},
+                {HeatingTypeEnum.GasFireplace, heating.GasFireplace},
+                {HeatingTypeEnum.PelletStove, heating.PelletStove},
+                {HeatingTypeEnum.OilFurnaces, heating.OilFurnaces},
             };
         }
         
@@ -119,42 +119,42 @@ namespace Dinghy.Pages.Partials
         /// </summary>
         private void DisableElement(HeatingTypeEnum heatingType){
             switch (heatingType){
-                case HeatingTypeEnum.HEATING_ELECTRIC_RADIATORS:
+                case HeatingTypeEnum.ElectricRadiators:
                     ElectricRadiators.BackgroundColor = Color.LightGray;
                     ElectricRadiators.Opacity = 0.7;
                     ElectricRadiatorsLabel.TextColor = Color.Gray;
                     break;
-                case HeatingTypeEnum.HEATING_CABLES:
+                case HeatingTypeEnum.HeatingCables:
                     HeatingCables.BackgroundColor = Color.LightGray;
                     HeatingCables.Opacity = 0.7;
                     HeatingCablesLabel.TextColor = Color.Gray;
                     break;
-                case HeatingTypeEnum.DISTRICT_HEATING:
+                case HeatingTypeEnum.DistrictHeating:
                     DistrictHeating.BackgroundColor = Color.LightGray;
                     DistrictHeating.Opacity = 0.7;
                     DistrictHeatingLabel.TextColor = Color.Gray;
                     break;
-                case HeatingTypeEnum.HEAT_PUMP:
+                case HeatingTypeEnum.HeatPump:
                     HeatPump.BackgroundColor = Color.LightGray;
                     HeatPump.Opacity = 0.7;
                     HeatPumpLabel.TextColor = Color.Gray;
                     break;
-                case HeatingTypeEnum.WOOD_BURNING_STOVE:
+                case HeatingTypeEnum.WoodBurningStove:
                     WoodBurningStove.BackgroundColor = Color.LightGray;
                     WoodBurningStove.Opacity = 0.7;
                     WoodBurningStoveLabel.TextColor = Color.Gray;
                     break;
-                case HeatingTypeEnum.GAS_FIREPLACE:
+                case HeatingTypeEnum.GasFireplace:
                     GasFireplace.BackgroundColor = Color.LightGray;
                     GasFireplace.Opacity = 0.7;
                     GasFireplaceLabel.TextColor = Color.Gray;
                     break;
-                case HeatingTypeEnum.PELLET_STOVE:
+                case HeatingTypeEnum.PelletStove:
                     PelletStove.BackgroundColor = Color.LightGray;
                     PelletStove.Opacity = 0.7;
                     PelletStoveLabel.TextColor = Color.Gray;
                     break;
-                case HeatingTypeEnum.OIL_FURNACES:
+                case HeatingTypeEnum.OilFurnaces:
                     OilFurnaces.BackgroundColor = Color.LightGray;
                     OilFurnaces.Opacity = 0.7;
                     OilFurnacesLabel.TextColor = Color.Gray;
@@ -164,7 +164,7 @@ namespace Dinghy.Pages.Partials
 
         /// <summary>
         /// Sets opacity back to 1, so a tile selected through SelectedHeating loses any dimming
-        /// from DisableElement. Values with no case, such as NONE, change no tile but are still
+        /// from DisableElement. Values with no case, such as Empty, change no tile but are still
         /// stored.
         /// </summary>
         private void SetSelectedElement(HeatingTypeEnum heatingType)
@@ -172,44 +172,44 @@ namespace Dinghy.Pages.Partials
 
             switch (heatingType)
             {
-                case HeatingTypeEnum.HEATING_ELECTRIC_RADIATORS:
+                case HeatingTypeEnum.ElectricRadiators:
                     
                     ElectricRadiators.BackgroundColor = Color.White;
                     ElectricRadiators.Opacity = 1;
                     ElectricRadiatorsLabel.TextColor = DinghyColors.ChooserText;
                     break;
-                case HeatingTypeEnum.HEATING_CABLES:
+                case HeatingTypeEnum.HeatingCables:
                     HeatingCables.BackgroundColor = Color.White;
                     HeatingCables.Opacity = 1;
                     HeatingCablesLabel.TextColor = DinghyColors.ChooserText;
                     break;
-                case HeatingTypeEnum.DISTRICT_HEATING:
+                case HeatingTypeEnum.DistrictHeating:
                     DistrictHeating.BackgroundColor = Color.White;
                     DistrictHeating.Opacity = 1;
                     DistrictHeatingLabel.TextColor = DinghyColors.ChooserText;
                     break;
-                case HeatingTypeEnum.HEAT_PUMP:
+                case HeatingTypeEnum.HeatPump:
                     HeatPump.BackgroundColor = Color.White;
                     HeatPump.Opacity = 1;
                     HeatPumpLabel.TextColor = DinghyColors.ChooserText;
                     break;
-                case HeatingTypeEnum.WOOD_BURNING_STOVE:
+                case HeatingTypeEnum.WoodBurningStove:
                     WoodBurningStove.BackgroundColor = Color.White;
                     WoodBurningStove.Opacity = 1;
                     WoodBurningStoveLabel.TextColor = DinghyColors.ChooserText;
                     break;
-                case HeatingTypeEnum.GAS_FIREPLACE:
+                case HeatingTypeEnum.GasFireplace:
                     GasFireplace.BackgroundColor = Color.White;
                     GasFireplace.Opacity = 1;
                     GasFireplaceLabel.TextColor = DinghyColors.ChooserText;
 
                     break;
-                case HeatingTypeEnum.PELLET_STOVE:
+                case HeatingTypeEnum.PelletStove:
                     PelletStove.BackgroundColor = Color.White;
                     PelletStove.Opacity = 1;
                     PelletStoveLabel.TextColor = DinghyColors.ChooserText;
                     break;
-                case HeatingTypeEnum.OIL_FURNACES:
+                case HeatingTypeEnum.OilFurnaces:
                     OilFurnaces.BackgroundColor = Color.White;
                     OilFurnaces.Opacity = 1;
                     OilFurnacesLabel.TextColor = DinghyColors.ChooserText;
@@ -228,35 +228,35 @@ namespace Dinghy.Pages.Partials
         {
             switch (_selectedElement)
             {
-                case HeatingTypeEnum.HEATING_ELECTRIC_RADIATORS:
+                case HeatingTypeEnum.ElectricRadiators:
                     ElectricRadiators.BackgroundColor = DinghyColors.TransparentBlue;
                     ElectricRadiatorsLabel.TextColor = Color.White;
                     break;
-                case HeatingTypeEnum.HEATING_CABLES:
+                case HeatingTypeEnum.HeatingCables:
                     HeatingCables.BackgroundColor = DinghyColors.TransparentBlue;
                     HeatingCablesLabel.TextColor = Color.White;
                     break;
-                case HeatingTypeEnum.DISTRICT_HEATING:
+                case HeatingTypeEnum.DistrictHeating:
                     DistrictHeating.BackgroundColor = DinghyColors.TransparentBlue;
                     DistrictHeatingLabel.TextColor = Color.White;
                     break;
-                case HeatingTypeEnum.HEAT_PUMP:
+                case HeatingTypeEnum.HeatPump:
                     HeatPump.BackgroundColor = DinghyColors.TransparentBlue;
                     HeatPumpLabel.TextColor = Color.White;
                     break;
-                case HeatingTypeEnum.WOOD_BURNING_STOVE:
+                case HeatingTypeEnum.WoodBurningStove:
                     WoodBurningStove.BackgroundColor = DinghyColors.TransparentBlue;
                     WoodBurningStoveLabel.TextColor = Color.White;
                     break;
-                case HeatingTypeEnum.GAS_FIREPLACE:
+                case HeatingTypeEnum.GasFireplace:
                     GasFireplace.BackgroundColor = DinghyColors.TransparentBlue;
                     GasFireplaceLabel.TextColor = Color.White;
                     break;
-                case HeatingTypeEnum.PELLET_STOVE:
+                case HeatingTypeEnum.PelletStove:
                     PelletStove.BackgroundColor = DinghyColors.TransparentBlue;
                     PelletStoveLabel.TextColor = Color.White;
                     break;
-                case HeatingTypeEnum.OIL_FURNACES:
+                case HeatingTypeEnum.OilFurnaces:
                     OilFurnaces.BackgroundColor = DinghyColors.TransparentBlue;
                     OilFurnacesLabel.TextColor = Color.White;
                     break;
@@ -269,134 +269,134 @@ namespace Dinghy.Pages.Partials
         /// </summary>
         void SelectElectricRadiators(object sender, System.EventArgs e)
         {
-            if (IsDisabled(HeatingTypeEnum.HEATING_ELECTRIC_RADIATORS))
+            if (IsDisabled(HeatingTypeEnum.ElectricRadiators))
             {
                 return;
             }
 
             // A repeat tap would otherwise restore this tile and then highlight it again for no
             // change.
-            if(_selectedElement == HeatingTypeEnum.HEATING_ELECTRIC_RADIATORS){
+            if(_selectedElement == HeatingTypeEnum.ElectricRadiators){
                 return;
             }
 
             // Must run before SetSelectedElement, which overwrites _selectedElement, the field
             // DeSelectAll uses to find the old tile.
             DeSelectAll();
-            SetSelectedElement(HeatingTypeEnum.HEATING_ELECTRIC_RADIATORS);
+            SetSelectedElement(HeatingTypeEnum.ElectricRadiators);
         }
 
         void SelectHeatingCables(object sender, System.EventArgs e)
         {
-            if (IsDisabled(HeatingTypeEnum.HEATING_CABLES))
+            if (IsDisabled(HeatingTypeEnum.HeatingCables))
             {
                 return;
             }
 
-            if (_selectedElement == HeatingTypeEnum.HEATING_CABLES)
+            if (_selectedElement == HeatingTypeEnum.HeatingCables)
             {
                 return;
             }
 
             DeSelectAll();
-            SetSelectedElement(HeatingTypeEnum.HEATING_CABLES);
+            SetSelectedElement(HeatingTypeEnum.HeatingCables);
         }
 
         void SelectDistrictHeating(object sender, System.EventArgs e)
         {
-            if (IsDisabled(HeatingTypeEnum.DISTRICT_HEATING))
+            if (IsDisabled(HeatingTypeEnum.DistrictHeating))
             {
                 return;
             }
 
-            if (_selectedElement == HeatingTypeEnum.DISTRICT_HEATING)
+            if (_selectedElement == HeatingTypeEnum.DistrictHeating)
             {
                 return;
             }
 
             DeSelectAll();
-            SetSelectedElement(HeatingTypeEnum.DISTRICT_HEATING);
+            SetSelectedElement(HeatingTypeEnum.DistrictHeating);
         }
 
         void SelectHeatPump(object sender, System.EventArgs e)
         {
-            if (IsDisabled(HeatingTypeEnum.HEAT_PUMP))
+            if (IsDisabled(HeatingTypeEnum.HeatPump))
             {
                 return;
             }
 
-            if (_selectedElement == HeatingTypeEnum.HEAT_PUMP)
+            if (_selectedElement == HeatingTypeEnum.HeatPump)
             {
                 return;
             }
 
             DeSelectAll();
-            SetSelectedElement(HeatingTypeEnum.HEAT_PUMP);
+            SetSelectedElement(HeatingTypeEnum.HeatPump);
         }
 
 
         void SelectWoodBurningStove(object sender, System.EventArgs e)
         {
-            if (IsDisabled(HeatingTypeEnum.WOOD_BURNING_STOVE))
+            if (IsDisabled(HeatingTypeEnum.WoodBurningStove))
             {
                 return;
             }
 
-            if (_selectedElement == HeatingTypeEnum.WOOD_BURNING_STOVE)
+            if (_selectedElement == HeatingTypeEnum.WoodBurningStove)
             {
                 return;
             }
 
             DeSelectAll();
-            SetSelectedElement(HeatingTypeEnum.WOOD_BURNING_STOVE);
+            SetSelectedElement(HeatingTypeEnum.WoodBurningStove);
         }
 
         void SelectGasFireplace(object sender, System.EventArgs e)
         {
-            if (IsDisabled(HeatingTypeEnum.GAS_FIREPLACE))
+            if (IsDisabled(HeatingTypeEnum.GasFireplace))
             {
                 return;
             }
 
-            if (_selectedElement == HeatingTypeEnum.GAS_FIREPLACE)
+            if (_selectedElement == HeatingTypeEnum.GasFireplace)
             {
                 return;
             }
 
             DeSelectAll();
-            SetSelectedElement(HeatingTypeEnum.GAS_FIREPLACE);
+            SetSelectedElement(HeatingTypeEnum.GasFireplace);
         }
 
         void SelectPelletStove(object sender, System.EventArgs e)
         {
-            if (IsDisabled(HeatingTypeEnum.PELLET_STOVE))
+            if (IsDisabled(HeatingTypeEnum.PelletStove))
             {
                 return;
             }
 
-            if (_selectedElement == HeatingTypeEnum.PELLET_STOVE)
+            if (_selectedElement == HeatingTypeEnum.PelletStove)
             {
                 return;
             }
 
             DeSelectAll();
-            SetSelectedElement(HeatingTypeEnum.PELLET_STOVE);
+            SetSelectedElement(HeatingTypeEnum.PelletStove);
         }
 
         void SelectOilFurnaces(object sender, System.EventArgs e)
         {
-            if (IsDisabled(HeatingTypeEnum.OIL_FURNACES))
+            if (IsDisabled(HeatingTypeEnum.OilFurnaces))
             {
                 return;
             }
 
-            if (_selectedElement == HeatingTypeEnum.OIL_FURNACES)
+            if (_selectedElement == HeatingTypeEnum.OilFurnaces)
             {
                 return;
             }
 
             DeSelectAll();
-            SetSelectedElement(HeatingTypeEnum.OIL_FURNACES);
+            SetSelectedElement(HeatingTypeEnum.OilFurnaces);
         }
     }
 }

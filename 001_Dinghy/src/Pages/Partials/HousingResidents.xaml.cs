@@ -10,9 +10,9 @@ namespace Dinghy.Pages.Partials
 	public partial class HousingResidents : StackLayout
 	{
 		/// <summary>
-		/// None means no cell is highlighted, matching the XAML's starting colours.
+		/// Empty means no cell is highlighted, matching the XAML's starting colours.
 		/// </summary>
-		NumberEnum _selectedElement = NumberEnum.None;
+		NumberEnum _selectedElement = NumberEnum.Empty;
 
 		public HousingResidents ()
 		{

@@ -66,7 +66,7 @@ namespace Dinghy.Pages.Partials
                     Large.BackgroundColor = Color.White;
                     LargeLabel.TextColor = DinghyColors.ChooserText;
                     break;
-                case HousingSizeEnum.Xlarge:
+                case HousingSizeEnum.XLarge:
                     Xlarge.BackgroundColor = Color.White;
                     XLabel.TextColor = DinghyColors.ChooserText;
                     break;
@@ -98,7 +98,7 @@ namespace Dinghy.Pages.Partials
                     Large.BackgroundColor = DinghyColors.TransparentBlue;
                     LargeLabel.TextColor = Color.White;
                     break;
-                case HousingSizeEnum.Xlarge:
+                case HousingSizeEnum.XLarge:
                     Xlarge.BackgroundColor = DinghyColors.TransparentBlue;
                     XLabel.TextColor = Color.White;
                     break;
@@ -143,11 +143,11 @@ namespace Dinghy.Pages.Partials
 
         private void SelectHouseSizeExtraLarge(object sender, EventArgs e)
         {
-            if (_selectedElement == HousingSizeEnum.Xlarge)
+            if (_selectedElement == HousingSizeEnum.XLarge)
                 return;
 
             DeSelectAll();
-            SetSelectedElement(HousingSizeEnum.Xlarge);
+            SetSelectedElement(HousingSizeEnum.XLarge);
         }
         #endregion
     }

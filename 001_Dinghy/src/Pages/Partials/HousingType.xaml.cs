@@ -50,7 +50,7 @@ namespace Dinghy.Pages.Partials
                     HouseImage.Source = "icn_white_hus.png";
                     HouseLabel.TextColor = Color.White;
                     break;
-                case HousingTypeEnum.ConnectedHouse:
+                case HousingTypeEnum.TownHouse:
                     ConnectedHouse.BackgroundColor = DinghyColors.TransparentBlue;
                     ConnectedImage.Source = "icn_white_rekkehus.png";
                     ConnectedLabel.TextColor = Color.White;
@@ -81,7 +81,7 @@ namespace Dinghy.Pages.Partials
                     HouseImage.Source = "icn_blue_hus.png";
                     HouseLabel.TextColor = DinghyColors.ChooserText;
                     break;
-                case HousingTypeEnum.ConnectedHouse:
+                case HousingTypeEnum.TownHouse:
                     ConnectedHouse.BackgroundColor = Color.White;
                     ConnectedImage.Source = "icn_blue_rekkehus.png";
                     ConnectedLabel.TextColor = DinghyColors.ChooserText;
@@ -119,13 +119,13 @@ namespace Dinghy.Pages.Partials
 
         private void SelectConnectedHouse(object sender, System.EventArgs e)
         {
-            if (_selectedElement == HousingTypeEnum.ConnectedHouse)
+            if (_selectedElement == HousingTypeEnum.TownHouse)
             {
                 return;
             }
 
             DeSelectAll();
-            SetSelectedHouse(HousingTypeEnum.ConnectedHouse);
+            SetSelectedHouse(HousingTypeEnum.TownHouse);
         }
 
         private void SelectApartment(object sender, System.EventArgs e)

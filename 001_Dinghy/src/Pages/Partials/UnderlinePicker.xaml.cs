@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Dinghy.Events;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 

@@ -99,7 +99,7 @@ namespace Dinghy.Pages.Profile
             await Navigation.PushAsync(secondPage);
         }
 
-        private async Task LogoutClicked(object sender, EventArgs e)
+        private async void LogoutClicked(object sender, EventArgs e)
         {
  
             // True only when the LogOut button is chosen; Cancel leaves the session as it was.

@@ -6,6 +6,7 @@ using OxyPlot.Series;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using StringHelper = Dinghy.Helpers.StringHelper;
 
 namespace Dinghy.Pages.Specified
 {

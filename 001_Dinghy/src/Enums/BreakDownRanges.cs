@@ -1,0 +1,8 @@
+namespace Dinghy.Enums
+{
+    public enum BreakDownRanges
+    {
+        Week,
+        Month
+    }
+}

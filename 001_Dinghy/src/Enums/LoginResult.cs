@@ -1,0 +1,12 @@
+namespace Dinghy.Enums
+{
+    public enum LoginResult
+    {
+        NotAuthenticated,
+        NotLinkedToMarketUser,
+        NotLinkedToTorlatro,
+        AuthenticatedNewUser,
+        AuthenticatedReturningUser,
+        Error
+    }
+}

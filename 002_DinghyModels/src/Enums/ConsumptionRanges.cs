@@ -1,0 +1,9 @@
+namespace Dinghy.Models.Enums
+{
+    public enum ConsumptionRanges
+    {
+        Year,
+        Month,
+        Day
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dinghy.Models.Enums
+{
+    public enum SwipeAction
+    {
+        LEFT,
+        RIGHT,
+        UP,
+        DOWN
+    }
+}
