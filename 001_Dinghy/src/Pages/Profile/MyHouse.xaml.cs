@@ -1,10 +1,11 @@
 using Dinghy.Common;
+using Dinghy.Converters;
 using Dinghy.Events;
 using Dinghy.Models;
 using Dinghy.Models.Enums;
+using Dinghy.Pages.Partials;
 using Dinghy.Pages.Profile.Popup;
 using Dinghy.Resx;
-using Dinghy.UIModels;
 using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Collections.Generic;
@@ -103,30 +104,42 @@ namespace Dinghy.Pages.Profile
         DockProvider _dock = new DockProvider();
 
         /// <summary>
-        /// Keys are boxed enum values from several enum types, so a lookup matches only the exact
-        /// type and value listed. Any value missing here makes the indexer throw
-        /// KeyNotFoundException. The texts are read from AppResources once, when the type is first
-        /// used.
+        /// Maps each choice of every profile enum to its display label. Boxed enums of different
+        /// types compare unequal, so each enum can have its own Empty key. A repeated key throws
+        /// while the type initializes. The labels are read once, so a later culture change does not
+        /// update them. Each Empty shows as an empty label.
         /// </summary>
-        static readonly Dictionary<Enum, string> _translateDictionary = new Dictionary<Enum, string>
+        private static readonly Dictionary<Enum, string> _translateDictionary = new Dictionary<Enum, string>
         {
-            {HousingTypeEnum.Apartment, AppResources.HousingTypeApartment},
-            {HousingTypeEnum.Row, AppResources.HousingTypeRow},
-            {HousingTypeEnum.House, AppResources.HousingTypeHouse},
-            {HousingSizeEnum.Less100, AppResources.HousingSizeLess100},
-            {HousingSizeEnum.From100To150, AppResources.HousingSizeFrom100To150},
-            {HousingSizeEnum.From150To200, AppResources.HousingSizeFrom150To200},
-            {HousingSizeEnum.From200To250, AppResources.HousingSizeFrom200To250},
-            {HousingSizeEnum.From250To300, AppResources.HousingSizeFrom250To300},
-            {HousingSizeEnum.MoreThan300, AppResources.HousingSizeMoreThan300},
-            {HeatingTypeEnum.Central, AppResources.HeatingTypeCentral},
-            {HeatingTypeEnum.District, AppResources.HeatingTypeDistrict},
-            {HeatingTypeEnum.Electric, AppResources.HeatingTypeElectric},
-            {CookingTypeEnum.Glasstop, AppResources.CookingTypeGlasstop},
-            {CookingTypeEnum.Induction, AppResources.CookingTypeInduction},
-            {CookingTypeEnum.GasstTop, AppResources.CookingTypeGastop},
-            {YesNoEnum.Yes, AppResources.Yes},
-            {YesNoEnum.No, AppResources.No}
+            { HousingTypeEnum.Empty, "" },
+            { HousingTypeEnum.House, Resx.AppResources.House},
+            { HousingTypeEnum.TownHouse, Resx.AppResources.Townhouse },
+            { HousingTypeEnum.Apartment, Resx.AppResources.Apartment },
+            { HousingTypeEnum.Cabin, Resx.AppResources.Cabin },
+
+            { HousingSizeEnum.Empty, ""},
+            { HousingSizeEnum.Small, "0-40 m2"},
+            { HousingSizeEnum.Medium, "41-80 m2"},
+            { HousingSizeEnum.Large, "81-100 m2"},
+            { HousingSizeEnum.XLarge, "100+ m2"},
+
+            { HeatingTypeEnum.Empty, "" },
+            { HeatingTypeEnum.ElectricRadiators, Resx.AppResources.ElectricRadiators},
+            { HeatingTypeEnum.HeatingCables, Resx.AppResources.HeatingCables},
+            { HeatingTypeEnum.DistrictHeating, Resx.AppResources.DistrictHeating},
+            { HeatingTypeEnum.HeatPump, Resx.AppResources.HeatPump},
+            { HeatingTypeEnum.WoodBurningStove, Resx.AppResources.WoodStove},
+            { HeatingTypeEnum.GasFireplace, Resx.AppResources.GasFireplace},
+            { HeatingTypeEnum.PelletStove, Resx.AppResources.PelletStove},
+            { HeatingTypeEnum.OilFurnaces, Resx.AppResources.OilFurnaces},
+
+            { CookingTypeEnum.Empty, "" },
+            { CookingTypeEnum.Electricity, Resx.AppResources.Power},
+            { CookingTypeEnum.Gas, Resx.AppResources.Gas},
+
+            { YesNoEnum.Empty, ""},
+            { YesNoEnum.Yes, Resx.AppResources.Yes},
+            { YesNoEnum.No, Resx.AppResources.No},
         };
         private static string GetHeatingOptionsPreviewText() => AppResources.Multiple;
         private readonly SettingsPopup _settingsPopup;
@@ -319,6 +332,116 @@ namespace Dinghy.Pages.Profile
         private async void NavigateBack(object sender, EventArgs e)
         {
             await Navigation.PopAsync();
+        }
+
+        private void InitializeComponent()
+        {
+            var uppercaseConverter = new UppercaseConverter();
+
+            var separatorStyle = new Style(typeof(BoxView));
+            separatorStyle.Setters.Add(new Setter { Property = VisualElement.BackgroundColorProperty, Value = Color.White });
+            separatorStyle.Setters.Add(new Setter { Property = VisualElement.HeightRequestProperty, Value = 1d });
+            separatorStyle.Setters.Add(new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.End });
+            separatorStyle.Setters.Add(new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand });
+            separatorStyle.Setters.Add(new Setter { Property = VisualElement.OpacityProperty, Value = 0.4 });
+
+            var listItemStyle = new Style(typeof(StackLayout));
+            listItemStyle.Setters.Add(new Setter { Property = Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(15, 0, 30, 0) });
+            listItemStyle.Setters.Add(new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand });
+            listItemStyle.Setters.Add(new Setter { Property = StackLayout.OrientationProperty, Value = StackOrientation.Horizontal });
+            listItemStyle.Setters.Add(new Setter { Property = View.MarginProperty, Value = new Thickness(0, 10, 0, 10) });
+
+            var listIconStyle = new Style(typeof(Image));
+            listIconStyle.Setters.Add(new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.Center });
+            listIconStyle.Setters.Add(new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.Start });
+            listIconStyle.Setters.Add(new Setter { Property = VisualElement.HeightRequestProperty, Value = 40d });
+            listIconStyle.Setters.Add(new Setter { Property = View.MarginProperty, Value = new Thickness(0, -35, 0, -35) });
+
+            var listLabelStyle = new Style(typeof(Label)) { BasedOn = (Style)Application.Current.Resources["FlamaFont"] };
+            listLabelStyle.Setters.Add(new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.Center });
+            listLabelStyle.Setters.Add(new Setter { Property = Label.TextColorProperty, Value = DinghyColors.AppText });
+
+            Resources = new ResourceDictionary
+            {
+                { "UppercaseConverter", uppercaseConverter },
+                { "Separator", separatorStyle },
+                { "ListItem", listItemStyle },
+                { "ListIcon", listIconStyle },
+                { "ListLabel", listLabelStyle }
+            };
+
+            Title = "Min husstand";
+            BackgroundImage = "los_background.png";
+
+            var list = new StackLayout
+            {
+                Margin = new Thickness(0, 20, 0, 0),
+                HorizontalOptions = LayoutOptions.FillAndExpand
+            };
+
+            var specificationsLabel = new Label { Style = listLabelStyle, FontSize = 16 };
+            specificationsLabel.SetBinding(Label.TextProperty, new Binding(Binding.SelfPath, converter: uppercaseConverter, source: Translate("YourSpecifications")));
+            var specificationsItem = new StackLayout { Style = listItemStyle };
+            specificationsItem.Children.Add(specificationsLabel);
+            list.Children.Add(specificationsItem);
+            list.Children.Add(new BoxView { Style = separatorStyle });
+
+            AddListItem(list, "icn_minhusstand_type.png", "TypeOfHousing", "HouseType", OpenHousingOptions);
+            AddListItem(list, "icn_minhusstand_storrelse.png", "HousingSize", "HouseSize", OpenHousingSizes);
+            AddListItem(list, "icn_minhusstand_beboere.png", "NumberOfResidents", "NumLiving", NumLivingTapped);
+            AddListItem(list, "icn_minhusstand_oppvarming", "Heating", "HeatingType", HeatingTypeTapped);
+            AddListItem(list, "icn_minhusstand_hovedoppvarming", "MainHeating", "MainHeatingType", MainHeatingTypeTapped);
+            AddListItem(list, "icn_minhusstand_matlaging.png", "Cooking", "CookingType", CookingTypeTapped);
+            AddListItem(list, "icn_minhusstand_elbil.png", "NumberOfElCars", "NumElCars", NumElCarsTapped);
+            AddListItem(list, "icn_minhusstand_solcelle.png", "SolarPanels", "SolarPanels", SolarPanelsTapped);
+
+            var root = new StackLayout();
+            root.Children.Add(new NavigationHeader("True", "MyHousehold"));
+            root.Children.Add(new ScrollView { Content = list });
+
+            Content = root;
+        }
+
+        private void AddListItem(StackLayout list, string icon, string titleKey, string valuePath, EventHandler tapped)
+        {
+            // Looks up the page-level styles by key, so InitializeComponent must assign Resources
+            // before any call here, or the lookup throws KeyNotFoundException.
+            var item = new StackLayout { Style = (Style)Resources["ListItem"] };
+
+            var tap = new TapGestureRecognizer();
+            // Attached to the whole row, so a tap on the icon, title or value opens the same page.
+            tap.Tapped += tapped;
+            item.GestureRecognizers.Add(tap);
+
+            item.Children.Add(new Image { Source = icon, Style = (Style)Resources["ListIcon"] });
+            item.Children.Add(new Label
+            {
+                Style = (Style)Resources["ListLabel"],
+                HorizontalOptions = LayoutOptions.StartAndExpand,
+                Text = (string)Translate(titleKey)
+            });
+
+            var valueLabel = new Label
+            {
+                HorizontalOptions = LayoutOptions.End,
+                HorizontalTextAlignment = TextAlignment.End,
+                Style = (Style)Resources["ListLabel"]
+            };
+            // The binding path resolves against the page's BindingContext, the page itself,
+            // which children inherit; a path missing there leaves the value blank without any
+            // error.
+            valueLabel.SetBinding(Label.TextProperty, valuePath);
+            item.Children.Add(valueLabel);
+
+            list.Children.Add(item);
+            list.Children.Add(new BoxView { Style = (Style)Resources["Separator"] });
+        }
+
+        private static object Translate(string key)
+        {
+            // Called with no service provider, so this works only while TranslateExtension does
+            // not consult the provider.
+            return ((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
         }
     }
 }
