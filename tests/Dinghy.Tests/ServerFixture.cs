@@ -55,7 +55,7 @@ namespace Dinghy.Tests
 
         /// <summary>The last code the server "sent", read from its outbox.</summary>
         public string LastCode() =>
-            System.Text.RegularExpressions.Regex.Match(File.ReadLines(Path.Combine(State, "outbox.log")).Last(), @"\b\d{6}\b").Value;
+            System.Text.RegularExpressions.Regex.Match(File.ReadLines(Path.Combine(State, "outbox.log")).Last(), @"\d{6}$").Value;
 
         public static string Fresh(string name) => Directory.CreateTempSubdirectory("dinghy-" + name + "-").FullName;
 

@@ -87,6 +87,7 @@ namespace Dinghy.Pages
             }
             catch (Exception ex)
             {
+                App.Current.MainPage = new NavigationPage(this);
                 if (ex.Message.Contains("AADB2C90118"))
                 {
                     return;
