@@ -146,8 +146,11 @@ namespace Dinghy.Pages
                 default:
                     ResponseLabel.Text = "Noe gikk galt... Sjekk tilkoblingen og prøv igjen";
                     // Puts this page back as the root so the error text can be seen; the
-                    // interactive path had already replaced the root with BusyPage.
-                    App.Current.MainPage = new NavigationPage(this);
+                    // interactive path had already replaced the root with BusyPage. A page already
+                    // shown is left as it is, or its appearing would sign in silently again.
+                    SetSignInState(false);
+                    if ((App.Current.MainPage as NavigationPage)?.RootPage != this)
+                        App.Current.MainPage = new NavigationPage(this);
                     break;
             }
             IsRequesting = false;
