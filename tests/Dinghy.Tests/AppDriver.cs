@@ -30,19 +30,24 @@ namespace Dinghy.Tests
 
         public static string Do(string command) => Screen = Phone.Execute(command);
 
-        /// <summary>The number of the first actionable element whose line, or whose block's first text line, holds text.</summary>
+        /// <summary>The number of the innermost actionable element whose line, or whose block, holds text.</summary>
         public static int Number(string text)
         {
             var lines = Screen.Split('\n');
-            for (var i = 0; i < lines.Length; i++)
+            foreach (var found in Enumerable.Range(0, lines.Length).Where(i => lines[i].Contains(text)))
             {
-                var match = Regex.Match(lines[i], @"\[(\d+)\]");
-                if (match.Success && (lines[i].Contains(text) || (lines[i].TrimEnd().EndsWith(":") && i + 1 < lines.Length && lines[i + 1].Contains(text))))
-                    return int.Parse(match.Groups[1].Value);
+                for (var i = found; i >= 0; i--)
+                {
+                    var match = Regex.Match(lines[i], @"^(\s*)\[(\d+)\]");
+                    if (match.Success && (i == found || match.Groups[1].Length < Indent(lines[found])))
+                        return int.Parse(match.Groups[2].Value);
+                }
             }
             throw new InvalidOperationException($"No element with \"{text}\" on the screen:\n{Screen}");
         }
 
         public static string Tap(string text) => Do("tap " + Number(text));
+
+        private static int Indent(string line) => line.Length - line.TrimStart().Length;
     }
 }
