@@ -19,19 +19,10 @@ namespace DinghyServer
 
     public class HouseholdFile { public List<HouseholdData> Households; public List<Link> Links; }
 
-    /// <summary>The market-user API's view of a household (Dinghy.Models.MarketUser.Household's shape).</summary>
-    public class MarketUserHousehold
+    public static class MarketUserHousehold
     {
-        public string HouseholdId { get; set; }
-        public string MeterId { get; set; }
-        public string FullName { get; set; }
-        public string Phone { get; set; }
-        public string Address { get; set; }
-        public string PostCode { get; set; }
-        public string City { get; set; }
-        public string County { get; set; }
-
-        public static MarketUserHousehold From(HouseholdData h) => new MarketUserHousehold
+        /// <summary>The market-user API's view of a household.</summary>
+        public static Dinghy.Models.MarketUser.Household From(HouseholdData h) => new Dinghy.Models.MarketUser.Household
         {
             HouseholdId = h.Id, MeterId = h.MeterId, FullName = h.Name, Phone = h.Phone,
             Address = h.Address, PostCode = h.PostCode, City = h.City, County = h.County
