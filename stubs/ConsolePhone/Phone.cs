@@ -62,6 +62,7 @@ namespace ConsolePhone
             lock (Events) Events.Clear();
             Alerts.Clear();
             Crashes.Clear();
+            Dialog = null;
             _shown = new List<Page>();
             HasQuit = _loaded = false;
         }
@@ -164,11 +165,13 @@ namespace ConsolePhone
                     var picker = Target(Arg(1)) as Picker ?? throw new CommandError($"[{parts[1]}] is not a picker");
                     if (!int.TryParse(Arg(2), out var index) || index < -1 || index >= picker.Items.Count) throw new CommandError($"picker [{parts[1]}] has no item {parts[2]}");
                     picker.SelectedIndex = index;
+                    if (picker == Dialog) Dialog = null;
                     break;
                 case "date":
                     var datePicker = Target(Arg(1)) as DatePicker ?? throw new CommandError($"[{parts[1]}] is not a date picker");
                     datePicker.Date = DateTime.TryParseExact(Arg(2), "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date)
                         ? date : throw new CommandError("date N YYYY-MM-DD");
+                    if (datePicker == Dialog) Dialog = null;
                     break;
                 case "swipe":
                     var direction = Arg(1).ToLowerInvariant() switch
@@ -193,6 +196,7 @@ namespace ConsolePhone
         private static void Back()
         {
             if (Alerts.Count > 0) { Answer(false); return; }
+            if (Dialog != null) { Dialog = null; return; }
             if (PopupNavigation.PopupStack.Count > 0)
             {
                 var popup = PopupNavigation.PopupStack[PopupNavigation.PopupStack.Count - 1];

@@ -16,6 +16,9 @@ namespace ConsolePhone
     public static partial class Phone
     {
         private static readonly List<Element> _targets = new List<Element>();
+        private static readonly HashSet<VisualElement> _openable = new HashSet<VisualElement>();
+        /// <summary>A picker or date picker whose dialog Focus() opened (as the platform's renderers do), shown until chosen.</summary>
+        internal static VisualElement Dialog;
 
         /// <summary>The screen as it is now (no settling): page stack, tabs, elements, open alerts.</summary>
         public static string Screen()
@@ -38,6 +41,8 @@ namespace ConsolePhone
                 text.AppendLine($"title: {shown.Title}{(nav.Navigation.NavigationStack.Count > 1 && NavigationPage.GetHasBackButton(shown) ? " (back)" : "")}");
             text.AppendLine("---");
             Walk(shown, text, "");
+            if (Dialog != null && Page(Dialog) == shown)
+                text.Append("dialog: ").Append(Number(Dialog)).Append(' ').AppendLine(Line(Dialog));
             foreach (var alert in Alerts)
                 text.AppendLine($"ALERT {alert.Title}: {OneLine(alert.Message)} [{string.Join("/", new[] { alert.Accept, alert.Cancel }.Where(b => b != null))}]");
             return text.ToString();
@@ -65,8 +70,12 @@ namespace ConsolePhone
             }
         }
 
+        private static Page Page(Element element) => element as Page ?? (element.Parent == null ? null : Page(element.Parent));
+
         private static void Walk(Element element, StringBuilder text, string indent)
         {
+            if ((element is Picker || element is DatePicker) && _openable.Add((VisualElement)element))
+                ((VisualElement)element).FocusChangeRequested += (sender, e) => { if (e.Focus) { Dialog = (VisualElement)sender; e.Result = true; } };
             if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0)) return;
             var gestures = (element as View)?.GestureRecognizers ?? (IList<IGestureRecognizer>)Array.Empty<IGestureRecognizer>();
             var tap = gestures.OfType<TapGestureRecognizer>().Any();
