@@ -2,7 +2,7 @@ namespace Dinghy.Enums
 {
     public enum BreakDownRanges
     {
-        Week,
-        Month
+        Month,
+        Week
     }
 }
