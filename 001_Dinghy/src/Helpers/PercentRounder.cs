@@ -21,24 +21,25 @@ namespace Dinghy.Helpers {
         /**
          * Rounds a PercentList.
          * 
-         * @return The list rounded to sum 100
+         * @return The list rounded to sum 100, in the given order
          */
         public static List<EnergyCategory> Compute(IOrderedEnumerable<EnergyCategory> categories) {
+            var ordered = categories.ToList();
             int initial = (int)Math.Round(categories.Select(x => x.PercentOfTotalUsage).ToArray().Sum());
-            var percents = categories.OrderByDescending(p => new PercentRounder(p.PercentOfTotalUsage).Remainder).ToList();
+            var percents = ordered.OrderByDescending(p => new PercentRounder(p.PercentOfTotalUsage).Remainder).ToList();
             int totalRemoved = initial - percents.Sum(p => new PercentRounder(p.PercentOfTotalUsage).Percent);
             
             foreach(var p in percents) {
                 p.PercentOfTotalUsage = (int)Math.Floor(p.PercentOfTotalUsage);
 
                 if (totalRemoved == 0)
-                    break;
+                    continue;
 
                 p.PercentOfTotalUsage++;
                 totalRemoved--;
             }
 
-            return percents;
+            return ordered;
         }
     }
 }
