@@ -48,12 +48,12 @@ namespace Dinghy.Pages.Specified
 
             try
             {
-                // Matches on month only, so entries from any year count. With no match
-                // FirstOrDefault gives 0, and -1.0 remains only if the query throws.
+                // Matches on month only, so entries from any year count. First() throws when no
+                // entry has this month, and -1.0 remains as the "no data" marker.
                 current = consumption
                 .Where(x => x.Key.Month == dateKey)
                 .Select(cost => cost.Value)
-                .FirstOrDefault();
+                .First();
             }
             catch { }
 
