@@ -38,9 +38,9 @@ namespace Dinghy.Tests
             {
                 for (var i = found; i >= 0; i--)
                 {
-                    var match = Regex.Match(lines[i], @"^(\s*)\[(\d+)\]");
-                    if (match.Success && (i == found || match.Groups[1].Length < Indent(lines[found])))
-                        return int.Parse(match.Groups[2].Value);
+                    var match = Regex.Match(lines[i], @"\[(\d+)\]");
+                    if (match.Success && (i == found || Indent(lines[i]) < Indent(lines[found])))
+                        return int.Parse(match.Groups[1].Value);
                 }
             }
             throw new InvalidOperationException($"No element with \"{text}\" on the screen:\n{Screen}");
