@@ -94,8 +94,7 @@ namespace ConsolePhone
 
         private static void RunOne(Action action)
         {
-            try { action(); }
-            catch (Exception e) { Crash(e); }
+            Guard(action);
             SyncPages();
         }
 
