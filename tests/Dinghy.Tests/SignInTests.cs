@@ -59,6 +59,10 @@ namespace Dinghy.Tests
             AppDriver.Start("kari@mail.example", storage);
             AppDriver.Tap("Logg inn");
             Assert.IsType<UserVerificationPage>(Shown);
+            var untyped = AppDriver.Tap("Neste");
+            Assert.Contains("Vennligst skriv inn gyldig epost eller telefonnummer", untyped);
+            Assert.DoesNotContain("ALERT", untyped);
+            Assert.DoesNotContain("(disabled)", untyped);
             Assert.Contains("Vennligst skriv inn gyldig epost eller telefonnummer", AppDriver.Do("type 1 hello"));
             Assert.Contains("403: There are no users registered", AppDriver.Do("type 1 99999999"));
             Assert.Contains("No subscription found", AppDriver.Do("type 1 237749"));

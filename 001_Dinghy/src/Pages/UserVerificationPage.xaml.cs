@@ -121,7 +121,7 @@ namespace Dinghy.Pages
 
 			try
 			{
-				var input = GetValidMobileEmailEntry(UserCode.Text);
+				var input = GetValidMobileEmailEntry(UserCode.Text ?? "");
 
 				if (!string.IsNullOrEmpty(input))
 				{
