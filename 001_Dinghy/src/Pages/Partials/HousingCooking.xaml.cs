@@ -13,7 +13,7 @@ namespace Dinghy.Pages.Partials
         public CookingTypeEnum SelectedCooking
         {
             get { return _selectedElement; }
-            set { SetSelectedElement(value); }
+            set { DeSelectAll(); SetSelectedElement(value); }
         }
 
         public HousingCooking()

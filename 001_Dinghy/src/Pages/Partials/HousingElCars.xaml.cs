@@ -28,7 +28,7 @@ namespace Dinghy.Pages.Partials
         public NumberEnum SelectedNumber
         {
             get => _selectedElement;
-            set => SetSelectedElement(value);
+            set { DeSelectAll(); SetSelectedElement(value); }
         }
         public NumberEnum GetSelectedElement() => _selectedElement;
         public string HowManyHeader {

@@ -39,13 +39,13 @@ namespace Dinghy.Pages.Partials
         }
 
         /// <summary>
-        /// Unlike a tap, setting this highlights the tile without checking IsDisabled or restoring
-        /// the previously highlighted tile.
+        /// Unlike a tap, setting this highlights the tile without checking IsDisabled. The
+        /// previously highlighted tile is restored first.
         /// </summary>
         public HeatingTypeEnum SelectedHeating
         {
             get { return _selectedElement; }
-            set { SetSelectedElement(value); }
+            set { DeSelectAll(); SetSelectedElement(value); }
         }
 
         public HeatingTypeEnum GetSelectedElement()

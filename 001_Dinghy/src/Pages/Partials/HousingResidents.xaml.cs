@@ -25,10 +25,8 @@ namespace Dinghy.Pages.Partials
 	    public NumberEnum SelectedNumber {
             
 	        get => _selectedElement;
-            // The setter paints the new cell but never clears the old one, so setting it after a
-            // tap leaves two cells highlighted; the tap handlers call DeSelectAll first for that
-            // reason.
-            set => SetSelectedElement(value);
+            // The setter clears the old cell before painting the new one, as the tap handlers do.
+            set { DeSelectAll(); SetSelectedElement(value); }
 	    }
 
 		public NumberEnum GetSelectedElement ()

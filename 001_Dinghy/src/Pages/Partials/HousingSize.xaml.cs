@@ -27,6 +27,7 @@ namespace Dinghy.Pages.Partials
             }
             set
             {
+                DeSelectAll();
                 SetSelectedElement(value);
             }
         }

@@ -12,7 +12,7 @@ namespace Dinghy.Pages.Partials
         public YesNoEnum SelectedChoice
         {
             get => _selectedElement;
-            set => SetSelectedElement(value);
+            set { DeSelectAll(); SetSelectedElement(value); }
         }
 
         public HousingSolarPanels()

@@ -18,13 +18,13 @@ namespace Dinghy.Pages.Partials
         }
 
         /// <summary>
-        /// Setting this only highlights the given tile and stores it. It does not restore any tile
-        /// that is already highlighted.
+        /// Setting this restores the tile that is already highlighted, then highlights the given
+        /// tile and stores it.
         /// </summary>
         public HousingTypeEnum SelectedHouse
         {
             get { return _selectedElement; }
-            set { SetSelectedHouse(value); }
+            set { DeSelectAll(); SetSelectedHouse(value); }
         }
 
         /// <summary>
