@@ -136,6 +136,13 @@ namespace Dinghy.Tests
             LastRun.SetValue(null, DateTime.UtcNow.AddMinutes(-1));
             Assert.False(await loader.Update(true));
             Assert.InRange(DataLoader.LastRun, DateTime.UtcNow.AddSeconds(-30), DateTime.UtcNow);
+            // An update that fails for want of a connection does not stop the next one.
+            var dock = Settings.DockApiBase;
+            Settings.DockApiBase = ServerFixture.Offline;
+            var failing = new DataLoader();
+            Settings.DockApiBase = dock;
+            await Assert.ThrowsAsync<HttpRequestException>(() => failing.Update(true));
+            Assert.False(await loader.Update(true));
         }
 
         [Fact]

@@ -49,6 +49,9 @@ namespace Dinghy.Tests
             Settings.MarketUserApiBase = Api;
         }
 
+        /// <summary>An API base on this machine where nothing listens: every request fails to connect.</summary>
+        public const string Offline = "http://127.0.0.1:9/api";
+
         public string Api { get; }
         public string State { get; }
         public string Storage { get; }

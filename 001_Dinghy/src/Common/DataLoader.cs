@@ -43,10 +43,12 @@ namespace Dinghy.Common {
             // arriving in between would await a stale or null task.
             _runningTask = RunUpdate();
             _running = true;
-            var data = await _runningTask;
-            _running = false;
-
-            return data;
+            try {
+                return await _runningTask;
+            } finally {
+                // Cleared on a failed update too, so the next call starts a new one.
+                _running = false;
+            }
         }
 
         /// <summary>
@@ -96,8 +98,10 @@ namespace Dinghy.Common {
             var latestMonth = bc.Data.Consumption.Keys.Max();
 
             if (bc.StatusCode == HttpStatusCode.OK) {
-                var latestDay = (await _dockProvider.GetMonthlyConsumption(MarketUserProvider.Customer.HouseholdId, "cost", latestMonth.Year, latestMonth.Month, false)).Data.Consumption.Keys.Max();
-                DateTimeHelper.CurrentDay = latestDay;
+                var monthly = await _dockProvider.GetMonthlyConsumption(MarketUserProvider.Customer.HouseholdId, "cost", latestMonth.Year, latestMonth.Month, false);
+                // A month that answers with no data leaves CurrentDay as it is.
+                if (monthly.StatusCode == HttpStatusCode.OK && monthly.Data?.Consumption?.Count > 0)
+                    DateTimeHelper.CurrentDay = monthly.Data.Consumption.Keys.Max();
             }
         }
 
