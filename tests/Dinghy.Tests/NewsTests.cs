@@ -1,4 +1,6 @@
 using ConsolePhone;
+using Dinghy.Helpers;
+using Dinghy.Resx;
 using Dinghy.Pages.News;
 using Xamarin.Forms;
 using Xunit;
@@ -36,6 +38,23 @@ namespace Dinghy.Tests
             var newest = screen.IndexOf("New tariff from 1 October");
             Assert.True(newest > 0 && newest < screen.IndexOf("Planned maintenance") && screen.IndexOf("Planned maintenance") < screen.IndexOf("Welcome to Dinghy"), screen);
             Assert.Contains("label: 25.09.20", screen);
+            Phone.Quit();
+        }
+
+        [Fact]
+        public void WithoutAConnectionNewsMessagesAndTheEstimateShowNoneAndDoNotCrash()
+        {
+            AppDriver.SignedIn();
+            var dock = Settings.DockApiBase;
+            Settings.DockApiBase = ServerFixture.Offline;
+            var estimate = new Pages.Overview.EstimatedCostThisMonth();
+            Application.Current.MainPage = new NavigationPage(new MainNewsPage());
+            AppDriver.Do("show");
+            var messages = AppDriver.Tap("Se alle meldinger");
+            Settings.DockApiBase = dock;
+            Assert.Equal((AppResources.ErrorMessageEstimate, AppResources.ErrorMessagePraise), (estimate.ErrorMessageEstimate, estimate.ErrorMessagePraise));
+            Assert.DoesNotContain("Planned maintenance", messages);
+            Assert.Empty(Phone.Crashes);
             Phone.Quit();
         }
 

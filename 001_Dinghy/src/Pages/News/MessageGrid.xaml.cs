@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Net.Http;
 using Dinghy.Common;
 using Dinghy.Models;
 using Xamarin.Forms;
@@ -32,7 +33,16 @@ namespace Dinghy.Pages.News
         /// </summary>
         public async void GetMessages()
         {
-            List<Message> messages = (await _dock.GetMessages()).Items;
+            List<Message> messages;
+            try
+            {
+                messages = (await _dock.GetMessages()).Items;
+            }
+            catch (HttpRequestException)
+            {
+                // With no connection the view stays empty.
+                return;
+            }
             Grid grid = CreateGrid(messages.Count);
             AddElementsToView(messages, grid);
         }
@@ -53,10 +63,11 @@ namespace Dinghy.Pages.News
 
                 // One message per row in column 0, in the order the list returns them.
                 grid.Children.Add(itemLayout, 0, i);
-                this.Messages.Children.Add(grid);
 
                 i++;
             }
+
+            this.Messages.Children.Add(grid);
         }
 
         private Grid CreateGrid(int length)

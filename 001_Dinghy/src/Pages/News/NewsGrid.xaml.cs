@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Net.Http;
 using Dinghy.Common;
 using Dinghy.Models;
 using Xamarin.Forms;
@@ -31,7 +32,16 @@ namespace Dinghy.Pages.News
         /// </summary>
         public async void GetNews()
         {
-            List<NewsObject> news = (await _dock.GetNews()).Items;
+            List<NewsObject> news;
+            try
+            {
+                news = (await _dock.GetNews()).Items;
+            }
+            catch (HttpRequestException)
+            {
+                // With no connection the view stays empty.
+                return;
+            }
             Grid grid = CreateGrid(news.Count);
             AddElementsToView(news, grid);
         }
@@ -59,18 +69,20 @@ namespace Dinghy.Pages.News
                 // Grid.Children.Add takes the column before the row, so yCord is the column and
                 // xCord is the row.
                 grid.Children.Add(stackLayout, yCord, xCord);
-                this.News.Children.Add(grid);
 
                 i++;
             }
+
+            this.News.Children.Add(grid);
         }
 
         private Grid CreateGrid(int length)
         {
             Grid grid = new Grid();
 
-            // One Auto row per pair of items. For example, 4 items give 2 rows.
-            for (int i = 0; i < length / 2; i++)
+            // One Auto row per pair of items, the last one perhaps half full. For example, 4 or 3
+            // items give 2 rows.
+            for (int i = 0; i < (length + 1) / 2; i++)
             {
                 grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             }

@@ -171,10 +171,12 @@ namespace Dinghy.Pages.Overview
             }
             catch (HttpRequestException)
             {
+                ErrorMessagePraise = AppResources.ErrorMessagePraise;
+                ErrorMessageEstimate = AppResources.ErrorMessageEstimate;
             }
             
-            // A failed HTTP request keeps the defaults (estimate 0) and still clears the loading
-            // label.
+            // A failed HTTP request shows both error texts in place of the rows and still clears
+            // the loading label.
             IsLoading = false;
         }
 
