@@ -87,6 +87,13 @@ namespace Dinghy.Tests
             AppDriver.Tap("label: 1");
             AppDriver.Tap("Ja");
             AppDriver.Tap("Gass");
+            // A save without a connection keeps the form, to try again.
+            var dock = Settings.DockApiBase;
+            Settings.DockApiBase = ServerFixture.Offline;
+            var offline = AppDriver.Tap("Ok");
+            Settings.DockApiBase = dock;
+            Assert.IsType<OnboardingPage4>(Shown);
+            Assert.Contains(Resx.AppResources.OnboardingInternetError, offline);
             AppDriver.Tap("Ok");
             Assert.IsType<AppNavigationPage>(Application.Current.MainPage);
 

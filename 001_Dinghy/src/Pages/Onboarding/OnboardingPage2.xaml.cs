@@ -89,6 +89,10 @@ namespace Dinghy.Pages.Onboarding
                     await DisplayAlert("Exception:", ex.ToString(), "Dismiss");
                 }
 
+                ContentContainer.IsVisible = true;
+                ActivityLoader.IsRunning = false;
+                ActivityLoader.IsVisible = false;
+                HoppOverLabel.IsVisible = true;
                 ErrorMessage = AppResources.OnboardingInternetError;
             }
         }

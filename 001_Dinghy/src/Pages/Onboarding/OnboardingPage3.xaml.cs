@@ -112,6 +112,10 @@ namespace Dinghy.Pages.Onboarding
                 if (Helpers.Settings.DebugEnabled)
                     await this.DisplayAlert("Exception:", ex.ToString(), "Dismiss");
                 
+                ContentContainer.IsVisible = true;
+                ActivityLoader.IsRunning = false;
+                ActivityLoader.IsVisible = false;
+                HoppOverLabel.IsVisible = true;
                 ErrorMessage = AppResources.OnboardingInternetError;
 
                 return;

@@ -112,6 +112,8 @@ namespace Dinghy.Pages.Onboarding
                     ActivityLoader.IsVisible = false;
                     ContentContainer.IsVisible = true;
                     ErrorMessage = Resx.AppResources.OnboardingInternetError;
+                    // The user stays on the restored form to try again.
+                    return;
                 }
             }
             catch (Exception ex)
@@ -123,8 +125,8 @@ namespace Dinghy.Pages.Onboarding
                 }
             }    
             
-            // Reached after a network error or any other exception, but not after the
-            // incomplete-form return or a successful save.
+            // Reached after any exception but a network error, but not after the incomplete-form
+            // return or a successful save.
             LoginHelper.RedirectToLoginOrMainPage();
         }
     }
