@@ -108,6 +108,11 @@ namespace Dinghy.Tests
             Assert.Equal((5.5, 5.5), (bars[5].Value, bars[6].Value));
             Assert.Single(((LineSeries)day.Series[1]).Points);
             Assert.Equal(new[] { "", "04:00", "08:00", "12:00", "16:00", "20:00" }, ((CategoryAxis)day.Axes[0]).Labels.Where((l, i) => i % 4 == 0));
+
+            // A period that answers with no readings at all charts nothing.
+            var empty = new MonthModel().CreateModel(Period(ConsumptionRanges.Month, new DateTime(2024, 3, 1), new Dictionary<DateTime, double>()),
+                Period(ConsumptionRanges.Month, new DateTime(2024, 2, 1), null), new PlotModel());
+            Assert.Empty(((ColumnSeries)empty.Series[0]).Items);
         }
 
         [Fact]

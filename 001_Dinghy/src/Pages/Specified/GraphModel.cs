@@ -216,12 +216,12 @@ namespace Dinghy.Pages.Specified
             double currentMax = 0;
             if (currentConsumption?.Values != null)
             {
-                currentMax = currentConsumption.Values.ToArray().Max();
+                currentMax = currentConsumption.Values.DefaultIfEmpty().Max();
             }
             double previousMax = 0;
             if (previousConsumption?.Values != null)
             {
-                previousMax = previousConsumption.Values.ToArray().Max();
+                previousMax = previousConsumption.Values.DefaultIfEmpty().Max();
             }
             valueAxis.Minimum = valueAxis.AbsoluteMinimum = 0;
 

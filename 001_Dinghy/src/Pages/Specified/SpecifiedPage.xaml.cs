@@ -102,6 +102,7 @@ namespace Dinghy.Pages.Specified
         private Button _monthButton;
         private Button _yearButton;
         private Partials.UnderlinePicker _underlinePicker;
+        private int _renderCount;
 
         private string _errorMessage;
         public string ErrorMessage
@@ -207,6 +208,8 @@ namespace Dinghy.Pages.Specified
          */
         async void RenderPage(bool isPickerRequest, DateTime date, SubPage pageType)
         {
+            // Only the latest render shows its result; an older one that finishes later is dropped.
+            var render = ++_renderCount;
             // Hides any earlier error while the new data loads.
             IsError = false;
             IsRequesting = true;
@@ -239,6 +242,8 @@ namespace Dinghy.Pages.Specified
             // finish.
             await current.FetchConsumption();
             await previous.FetchConsumption();
+            if (render != _renderCount)
+                return;
             IsRequesting = false;
             // The totals come only from the current period. They are set before the error check,
             // so they update even when an error is shown.
@@ -297,10 +302,10 @@ namespace Dinghy.Pages.Specified
         {
             var list = new List<int>();
             var startingYear = MinimumDate.Year;
-            // Lists years from the current year down to, but not including, MinimumDate's year,
-            // newest first. With MinimumDate in 2013, the oldest entry is 2014. Index 0 is
-            // therefore always the current year.
-            for (var i = DateTimeHelper.CurrentYear.Year; i > startingYear; i--)
+            // Lists years from the current year down to MinimumDate's year, newest first. With
+            // MinimumDate in 2013, the oldest entry is 2013. Index 0 is therefore always the
+            // current year.
+            for (var i = DateTimeHelper.CurrentYear.Year; i >= startingYear; i--)
             {
                 list.Add(i);
             }
