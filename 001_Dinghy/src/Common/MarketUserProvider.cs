@@ -34,7 +34,7 @@ namespace Dinghy.Common
                 _customer = value;
                 // An id with this prefix is replaced by "68063", which is the same as
                 // HouseholdIds.A.
-                if (Customer.HouseholdId.StartsWith("garranor", StringComparison.CurrentCulture))
+                if (Customer != null && Customer.HouseholdId.StartsWith("garranor", StringComparison.CurrentCulture))
                 {
                     Customer.HouseholdId = "68063";
                 }

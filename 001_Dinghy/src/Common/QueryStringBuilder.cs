@@ -3,8 +3,8 @@ using System;
 namespace Dinghy.Common
 {
     /// <summary>
-    /// Appends raw name=value pairs to a Uri; values are not escaped, so characters such as &amp;
-    /// or = in a value change the query.
+    /// Appends name=value pairs to a Uri; values are escaped, so characters such as +, &amp; or =
+    /// in a value reach the server as they are.
     /// </summary>
     internal class QueryStringBuilder
     {
@@ -21,7 +21,7 @@ namespace Dinghy.Common
 
         private string BuildQueryPair(string param, string value)
         {
-            return string.Format("{0}={1}", param, value);
+            return string.Format("{0}={1}", param, Uri.EscapeDataString(value ?? ""));
         }
 
         public Uri AddQueryParameter(string param, string value)

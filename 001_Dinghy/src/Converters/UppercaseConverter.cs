@@ -8,8 +8,8 @@ namespace Dinghy.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // A null value throws here.
-            return value.ToString().ToUpper();
+            // A null value, before the source has loaded, stays null.
+            return value?.ToString().ToUpper();
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -195,6 +195,10 @@ namespace Dinghy.Pages
 				GASCall.Track_App_Exception("Kunne ikke logge inn, fikk ikke kontakt med MarketUser.", true);
 				return;
 			}
+			catch (Exception eX)
+			{
+				await DisplayAlert("Exception:", eX.ToString(), "Dismiss");
+			}
 
 			IsRequesting = false;
 		}

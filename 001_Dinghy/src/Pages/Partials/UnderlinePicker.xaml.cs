@@ -22,7 +22,8 @@ namespace Dinghy.Pages.Partials
 			}
         }
 
-        private int _index;
+        // -1, as the picker starts with nothing chosen, so picking the first item is a change.
+        private int _index = -1;
 		public int Index
 		{
 			get { return _index; }

@@ -203,6 +203,9 @@ namespace Dinghy.Pages.Profile
 
         private void SettingsEvent(object sender, EventArgs e)
         {
+            // Before the profile has loaded there is nothing to change or save.
+            if (userProfile == null)
+                return;
             // The event arguments are always cast to SettingsTypeChangeCarrier to read the setting
             // type. The heating case then reads its data from the multiple-choice subtype.
             switch (((SettingsTypeChangeCarrier)e).TypeSetting)
@@ -309,7 +312,7 @@ namespace Dinghy.Pages.Profile
         {
             // Also passes the heating options currently held in the profile, together with the
             // current main heating value.
-            _settingsPopup.MainHeatingTypeOpened(_mainHeatingType, userProfile.heating);
+            _settingsPopup.MainHeatingTypeOpened(_mainHeatingType, userProfile?.heating);
             await Navigation.PushPopupAsync(_settingsPopup);
         }
 
