@@ -125,8 +125,8 @@ namespace Dinghy.Pages.Onboarding
                 }
             }    
             
-            // Reached after any exception but a network error, but not after the incomplete-form
-            // return or a successful save.
+            // Reached after an exception other than a network error; not after the incomplete-form
+            // return, a network error or a successful save.
             LoginHelper.RedirectToLoginOrMainPage();
         }
     }
