@@ -1,6 +1,11 @@
+using System;
+using Dinghy.Resx;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
 namespace Dinghy.Pages.Partials { 
-	[global::Xamarin.Forms.Xaml.XamlCompilationAttribute (global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-	public partial class NavigationHeader : global::Xamarin.Forms.Grid {
+	[XamlCompilation (XamlCompilationOptions.Compile)]
+	public partial class NavigationHeader : Grid {
 		private	string _navigationText;
 		private	string _visibleArrow;
 		public string VisibleArrow {
@@ -20,7 +25,7 @@ namespace Dinghy.Pages.Partials {
 		public NavigationHeader (string enabledArrow, string resourceKey) {
 			// A missing resource falls back to the key, uppercased; a found string keeps its case.
 			// A null key throws.
-			NavigationText = Dinghy.Resx.AppResources.ResourceManager.GetString(resourceKey) ?? resourceKey.ToUpper();
+			NavigationText = AppResources.ResourceManager.GetString(resourceKey) ?? resourceKey.ToUpper();
 			VisibleArrow = enabledArrow;
 			InitializeComponent ();
 			// The XAML bindings read VisibleArrow and NavigationText from this header itself.
@@ -28,7 +33,7 @@ namespace Dinghy.Pages.Partials {
 		}
 
 		public NavigationHeader (string enabledArrow, string resourceKey, string isUpper) {
-			NavigationText = Dinghy.Resx.AppResources.ResourceManager.GetString(resourceKey) ?? resourceKey;
+			NavigationText = AppResources.ResourceManager.GetString(resourceKey) ?? resourceKey;
 			// Only the exact string "True" uppercases; "true" or null leaves the text as is.
 			if(isUpper == "True") {
 				NavigationText = NavigationText.ToUpper();
@@ -38,17 +43,8 @@ namespace Dinghy.Pages.Partials {
 			BindingContext = this;
 		}
 
-		async void NavigateBack (object sender, System.EventArgs e) {
+		async void NavigateBack (object sender, EventArgs e) {
 			await Navigation.PopAsync ();
-		}
-	}
-}
-namespace Dinghy.Pages.Partials { 
-	[global::Xamarin.Forms.Xaml.XamlCompilationAttribute (global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-	public partial class Separator : global::Xamarin.Forms.ContentView {
-		
-		public Separator () {
-			InitializeComponent ();
 		}
 	}
 }
