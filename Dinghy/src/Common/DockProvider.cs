@@ -148,8 +148,8 @@ namespace Dinghy.Common
 
             var response = await RequestManager.Put<UserProfile>(uri, data, await GetDockAuthHeader());
             UserProfile savedData = null;
-            DataStatus.ProfileDataStatus = (HttpStatusCode)response.StatusCode;
-            if ((HttpStatusCode)response.StatusCode == HttpStatusCode.OK)
+            DataStatus.ProfileDataStatus = response.StatusCode;
+            if (response.StatusCode == HttpStatusCode.OK)
             {
                 savedData = response.Data;
                 UserProfile = savedData;
@@ -171,8 +171,8 @@ namespace Dinghy.Common
             var response = await RequestManager.Get<UserProfile>(uri, await GetDockAuthHeader(), false);
 
             UserProfile profileData = null;
-            DataStatus.ProfileDataStatus = (HttpStatusCode)response.StatusCode;
-            if ((HttpStatusCode)response.StatusCode == HttpStatusCode.OK)
+            DataStatus.ProfileDataStatus = response.StatusCode;
+            if (response.StatusCode == HttpStatusCode.OK)
             {
                 profileData = response.Data;
                 UserProfile = profileData;
@@ -193,8 +193,8 @@ namespace Dinghy.Common
             var response = await RequestManager.Get<ComparisonObject>(uri, await GetDockAuthHeader(), useCached);
 
             ComparisonObject profileData = null;
-            DataStatus.ComparisonDataStatus = (HttpStatusCode)response.StatusCode;
-            if ((HttpStatusCode)response.StatusCode == HttpStatusCode.OK)
+            DataStatus.ComparisonDataStatus = response.StatusCode;
+            if (response.StatusCode == HttpStatusCode.OK)
             {
                 profileData = response.Data;
             }
@@ -248,8 +248,8 @@ namespace Dinghy.Common
 
             var response = await RequestManager.Get<Breakdown>(uri, await GetDockAuthHeader(), useCached);
             Breakdown data = null;
-            DataStatus.BreakdownDataStatus = (HttpStatusCode)response.StatusCode;
-            if ((HttpStatusCode)response.StatusCode == HttpStatusCode.OK)
+            DataStatus.BreakdownDataStatus = response.StatusCode;
+            if (response.StatusCode == HttpStatusCode.OK)
             {
                 data = response.Data;
             }
@@ -284,8 +284,8 @@ namespace Dinghy.Common
 
             var response = await RequestManager.Get<Breakdown>(uri, await GetDockAuthHeader(), useCached);
             Breakdown data = null;
-            DataStatus.BreakdownDataStatus = (HttpStatusCode)response.StatusCode;
-            if ((HttpStatusCode)response.StatusCode == HttpStatusCode.OK)
+            DataStatus.BreakdownDataStatus = response.StatusCode;
+            if (response.StatusCode == HttpStatusCode.OK)
             {
                 data = response.Data;
             }
@@ -313,7 +313,7 @@ namespace Dinghy.Common
 
             // Unlike the other calls, the data is passed on even when the status is not OK.
             var response = await RequestManager.Get<Estimation>(uri, await GetDockAuthHeader(), useCached);
-            DataStatus.EstimationDataStatus = (HttpStatusCode)response.StatusCode;
+            DataStatus.EstimationDataStatus = response.StatusCode;
 
             return new Response<Estimation>
             {
@@ -336,10 +336,10 @@ namespace Dinghy.Common
 
             var response = await RequestManager.Get<BaseConsumption>(uri, await GetDockAuthHeader(), useCached);
             var data = response.Data;
-            DataStatus.ConsumptionDataStatusSelectedYear = (HttpStatusCode)response.StatusCode;
+            DataStatus.ConsumptionDataStatusSelectedYear = response.StatusCode;
             // On failure an empty BaseConsumption is returned, never null, so callers can read
             // Consumption without a null check.
-            if ((HttpStatusCode)response.StatusCode != HttpStatusCode.OK || data == null || data.Consumption == null)
+            if (response.StatusCode != HttpStatusCode.OK || data == null || data.Consumption == null)
             {
                 data = new BaseConsumption();
             }
@@ -390,9 +390,9 @@ namespace Dinghy.Common
 
             var response = await RequestManager.Get<BaseConsumption>(uri, await GetDockAuthHeader(), useCached);
             var data = response.Data;
-            DataStatus.ConsumptionDataStatusSelectedMonth = (HttpStatusCode)response.StatusCode;
+            DataStatus.ConsumptionDataStatusSelectedMonth = response.StatusCode;
             // Unlike the yearly call, the entries are neither reordered nor relabelled as UTC.
-            if ((HttpStatusCode)response.StatusCode != HttpStatusCode.OK || data == null || data.Consumption == null)
+            if (response.StatusCode != HttpStatusCode.OK || data == null || data.Consumption == null)
             {
                 data = new BaseConsumption();
             }
@@ -420,8 +420,8 @@ namespace Dinghy.Common
 
             var response = await RequestManager.Get<BaseConsumption>(uri, await GetDockAuthHeader(), useCached);
             var data = response.Data;
-            DataStatus.ConsumptionDataStatusSelectedDay = (HttpStatusCode)response.StatusCode;
-            if ((HttpStatusCode)response.StatusCode != HttpStatusCode.OK || data == null || data.Consumption == null)
+            DataStatus.ConsumptionDataStatusSelectedDay = response.StatusCode;
+            if (response.StatusCode != HttpStatusCode.OK || data == null || data.Consumption == null)
             {
                 data = new BaseConsumption();
             }

@@ -15,7 +15,7 @@ namespace Dinghy.Helpers {
         /// </summary>
         public PercentRounder(double number) {
             Percent = (int)Math.Floor(number);
-            Remainder = (decimal)(int)(number % 1d * 100);
+            Remainder = (int)(number % 1d * 100);
         }
 
         /**

@@ -32,7 +32,7 @@ namespace Dinghy.Helpers {
             try {
                 var service = (T)services[typeof(T)];
 
-                return service != null ? true : false;
+                return service != null;
             } catch (KeyNotFoundException) {
                 return false;
             }

@@ -219,7 +219,7 @@ namespace Dinghy.Pages.Comparison
             // Only Data is checked; the response itself is assumed non-null.
             if(comparisonResponse.Data == null)
             {
-                ErrorMessage = ("No comparison data available");
+                ErrorMessage = "No comparison data available";
                 IsLoading = false;
                 return;
             }
@@ -318,7 +318,7 @@ namespace Dinghy.Pages.Comparison
 
         private async System.Threading.Tasks.Task CreateBreakdownComparison()
         {
-            var breakdown = await _dock.GetBreakdownMonth(MarketUserProvider.Customer.HouseholdId.ToString(), "cost", -1, -1, true);
+            var breakdown = await _dock.GetBreakdownMonth(MarketUserProvider.Customer.HouseholdId, "cost", -1, -1, true);
 
             if (DataStatus.Breakdown)
             {
@@ -337,7 +337,7 @@ namespace Dinghy.Pages.Comparison
 
                 PopulateGraphs(graphBarValues);
             }
-            ErrorMessage = (DataStatus.BreakdownDataStatus.GetHashCode() + ": " + AppResources.NoAvailableBreakdownData);
+            ErrorMessage = DataStatus.BreakdownDataStatus.GetHashCode() + ": " + AppResources.NoAvailableBreakdownData;
         }
 
         private void PopulateGraphs(Dictionary<string, List<int>> breakdown)

@@ -140,13 +140,13 @@ namespace Dinghy.Pages.Overview
             var previousYear = DateTimeHelper.PreviousYear;
             IsRequesting = true;
             var responseCurrentYearCost =
-                await _dockProvider.GetYearlyConsumption(MarketUserProvider.Customer.HouseholdId.ToString(), "cost", currentYear.Year, true);
+                await _dockProvider.GetYearlyConsumption(MarketUserProvider.Customer.HouseholdId, "cost", currentYear.Year, true);
             // Status codes are stored in DataStatus before Data is assigned; OnPropertyChanged
             // reads them after this method returns.
             DataStatus.ConsumptionDataStatusCurrentYear = responseCurrentYearCost.StatusCode;
 
             var responsePreviousYearCost =
-                await _dockProvider.GetYearlyConsumption(MarketUserProvider.Customer.HouseholdId.ToString(), "cost", previousYear.Year, true);
+                await _dockProvider.GetYearlyConsumption(MarketUserProvider.Customer.HouseholdId, "cost", previousYear.Year, true);
             DataStatus.ConsumptionDataStatusPreviousYear = responsePreviousYearCost.StatusCode;
 
             CurrentYearCost = responseCurrentYearCost.Data;

@@ -233,7 +233,7 @@ namespace Dinghy.Pages.Profile
                     // number.
                     NumLiving = GetNumberPreviewText(_numLiving.GetHashCode(), 5);
                     userProfile.numberOfResidents = _numLiving.GetHashCode();
-                    GASCall.Track_App_Event(GAEventCategory.ButtonPress, $"Valgt antall ", NumLiving);
+                    GASCall.Track_App_Event(GAEventCategory.ButtonPress, "Valgt antall ", NumLiving);
                     break;
 
                 case TypeSettingEnum.HousingHeating:
@@ -242,28 +242,28 @@ namespace Dinghy.Pages.Profile
                     _heatingOptions = ((SettingsTypeChangeCarrierMultipleChoice)e).HeatingOptions;
                     HeatingType = GetHeatingOptionsPreviewText();
                     userProfile.heating = _heatingOptions;
-                    GASCall.Track_App_Event(GAEventCategory.ButtonPress, $"Valgt oppvarming ", HeatingType);
+                    GASCall.Track_App_Event(GAEventCategory.ButtonPress, "Valgt oppvarming ", HeatingType);
                     break;
 
                 case TypeSettingEnum.HousingMainHeating:
                     _mainHeatingType = (HeatingTypeEnum)((SettingsTypeChangeCarrier)e).Chosen;
                     MainHeatingType = _translateDictionary[_mainHeatingType];
                     userProfile.mainHeating = _mainHeatingType;
-                    GASCall.Track_App_Event(GAEventCategory.ButtonPress, $"Valgt hovedoppvarming ", MainHeatingType);
+                    GASCall.Track_App_Event(GAEventCategory.ButtonPress, "Valgt hovedoppvarming ", MainHeatingType);
                     break;
 
                 case TypeSettingEnum.HousingCooking:
                     _cookingType = (CookingTypeEnum)((SettingsTypeChangeCarrier)e).Chosen;
                     CookingType = _translateDictionary[_cookingType];
                     userProfile.cooking = _cookingType;
-                    GASCall.Track_App_Event(GAEventCategory.ButtonPress, $"Valgt matlaging ", CookingType);
+                    GASCall.Track_App_Event(GAEventCategory.ButtonPress, "Valgt matlaging ", CookingType);
                     break;
 
                 case TypeSettingEnum.HousingElCars:
                     _numElCars = (NumberEnum)((SettingsTypeChangeCarrier)e).Chosen;
                     NumElCars = GetNumberPreviewText(_numElCars.GetHashCode(), 4);
                     userProfile.numberOfElCars = _numElCars.GetHashCode();
-                    GASCall.Track_App_Event(GAEventCategory.ButtonPress, $"Valgt antall ", NumElCars);
+                    GASCall.Track_App_Event(GAEventCategory.ButtonPress, "Valgt antall ", NumElCars);
                     break;
 
                 case TypeSettingEnum.HousingSolarPanels:
@@ -271,8 +271,8 @@ namespace Dinghy.Pages.Profile
                     SolarPanels = _translateDictionary[_solarPanels];
                     // Only the enum member whose underlying value is 1 is saved as true. Every
                     // other member is saved as false.
-                    userProfile.hasSolarPanels = _solarPanels.GetHashCode() == 1 ? true : false;
-                    GASCall.Track_App_Event(GAEventCategory.ButtonPress, $"Valgt solcellepanel ", SolarPanels);
+                    userProfile.hasSolarPanels = _solarPanels.GetHashCode() == 1;
+                    GASCall.Track_App_Event(GAEventCategory.ButtonPress, "Valgt solcellepanel ", SolarPanels);
 
                     break;
             }

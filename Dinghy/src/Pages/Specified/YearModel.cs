@@ -12,8 +12,8 @@ namespace Dinghy.Pages.Specified
     {
         protected override void GetData()
         {
-            ((Series)currentSeries).Title = currentDate.Year.ToString();
-            ((Series)previousSeries).Title = previousDate.Year.ToString();
+            currentSeries.Title = currentDate.Year.ToString();
+            previousSeries.Title = previousDate.Year.ToString();
 
             int monthInYear = 12;
 
@@ -26,14 +26,14 @@ namespace Dinghy.Pages.Specified
 
                 if (ContainsData(previousData))
                 {
-                    ((DataPointSeries)previousSeries).Points.Add(new DataPoint(month - 1, previousData));
+                    previousSeries.Points.Add(new DataPoint(month - 1, previousData));
                 }
 
                 double currentData = GetCurrentData(month, monthInYear, currentConsumption);
 
                 if (ContainsData(currentData))
                 {
-                    ((BarSeriesBase<ColumnItem>)currentSeries).Items.Add(new ColumnItem
+                    currentSeries.Items.Add(new ColumnItem
                     {
                         CategoryIndex = month - 1,
                         Value = currentData
