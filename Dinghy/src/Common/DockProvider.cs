@@ -210,17 +210,13 @@ namespace Dinghy.Common
         /// </summary>
         public async Task<MessageItems> GetMessages()
         {
-            var uri = _messageUri;
-
-            var response = await RequestManager.Get<MessageItems>(uri, await GetDockAuthHeader(), false);
+            var response = await RequestManager.Get<MessageItems>(_messageUri, await GetDockAuthHeader(), false);
             return response.Data;
         }
 
         public async Task<NewsItems> GetNews()
         {
-            var uri = _newsUri;
-
-            var response = await RequestManager.Get<NewsItems>(uri, await GetDockAuthHeader(), false);
+            var response = await RequestManager.Get<NewsItems>(_newsUri, await GetDockAuthHeader(), false);
             return response.Data;
         }
 

@@ -110,8 +110,7 @@ namespace Dinghy.Helpers
         /// A null message with IsPartiallyError false means no error.
         /// </summary>
         public static ErrorResponse GetErrorResponse(string errorMessage, bool isPartiallyError) {
-            ErrorResponse resp = new ErrorResponse() { ErrorMessage = errorMessage, IsPartiallyError = isPartiallyError};
-            return resp;
+            return new ErrorResponse() { ErrorMessage = errorMessage, IsPartiallyError = isPartiallyError};
         }
 
     }

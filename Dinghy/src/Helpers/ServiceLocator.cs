@@ -12,9 +12,7 @@ namespace Dinghy.Helpers {
 
         public T Get<T>() {
             try {
-                var service = (T)services[typeof(T)];
-
-                return service;
+                return (T)services[typeof(T)];
             } catch (KeyNotFoundException) {
                 throw new Exception("The requested service is not registered");
             }

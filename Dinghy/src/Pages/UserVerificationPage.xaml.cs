@@ -210,7 +210,6 @@ namespace Dinghy.Pages
 
 			try
 			{
-				UserProfile profile = new UserProfile();
 				string code = Token.Text;
             
 				Response<object> loginResponse = await marketUserProvider.VerifyToken(_mobileEmailEntry, code);

@@ -53,11 +53,7 @@ namespace Dinghy.Pages.News
 
             foreach (var message in messages)
             {
-                string header = message.Header;
-                DateTime timePublished = message.TimePublished;
-                string content = message.Content;
-
-                MessageElement item = new MessageElement(header, timePublished, content);
+                MessageElement item = new MessageElement(message.Header, message.TimePublished, message.Content);
 
                 StackLayout itemLayout = new StackLayout { VerticalOptions = LayoutOptions.Center, Children = {item} };
 

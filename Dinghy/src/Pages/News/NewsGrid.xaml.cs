@@ -52,14 +52,8 @@ namespace Dinghy.Pages.News
 
             foreach (var item in news)
             {
-                string header = item.Header;
-                string img = item.Img;
-                DateTime timePublished = item.TimePublished;
-                string content = item.Content;
-                string webSiteLink = item.WebSiteLink;
-
                 StackLayout stackLayout = new StackLayout {VerticalOptions = LayoutOptions.Center};
-                stackLayout.Children.Add(new NewsElement(header, img, timePublished, content, webSiteLink));
+                stackLayout.Children.Add(new NewsElement(item.Header, item.Img, item.TimePublished, item.Content, item.WebSiteLink));
 
                 // Two items per row, filled left to right. For example, i = 5 gives row 2 (5 / 2)
                 // and column 1 (5 % 2).

@@ -195,19 +195,16 @@ namespace Dinghy.Pages.Overview
             // Setting both the absolute and the visible limits keeps the axis from panning or
             // zooming past 0 and the computed top.
             valueAxis.Minimum = valueAxis.AbsoluteMinimum = 0;
-            var max = maxConsumption;
             // The axis top is rounded up to the next multiple of the highest power of ten not
             // above the peak. For example, a peak of 347.5 gives "347", which is 3 digits, so the
             // step is 100 and the top is ceil(3.475) * 100 = 400. With no data the peak stays 0,
             // so the step is 1 and the top is 0.
-            var length = ((int) max).ToString().Length;
-            var maxValueString = "1" + string.Join("", Enumerable.Repeat("0", length));
+            var length = ((int) maxConsumption).ToString().Length;
             var maxIntervalString = "1" + string.Join("", Enumerable.Repeat("0", length - 1));
 
-            int.TryParse(maxValueString, out var maxValueInt);
             int.TryParse(maxIntervalString, out var maxIntervalInt);
 
-            var maxValue = (int) Math.Ceiling(max / maxIntervalInt) * maxIntervalInt;
+            var maxValue = (int) Math.Ceiling(maxConsumption / maxIntervalInt) * maxIntervalInt;
             valueAxis.Maximum = valueAxis.AbsoluteMaximum = maxValue;
 
             valueAxis.MajorStep = OxyPlotHelpers.CreateStepValue(maxValue);
@@ -303,15 +300,13 @@ namespace Dinghy.Pages.Overview
 
         private static ColumnSeries CreateColumnSeries()
         {
-            var columnSeries = new ColumnSeries
+            return new ColumnSeries
             {
                 StrokeColor = OxyColors.Transparent,
                 StrokeThickness = 0,
                 FillColor = OxyColors.White,
                 ColumnWidth = 40
             };
-
-            return columnSeries;
         }
 
         private async void OnWatchSpecifiedHistoryClicked(object sender, EventArgs e)

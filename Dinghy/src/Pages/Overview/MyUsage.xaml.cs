@@ -93,10 +93,8 @@ namespace Dinghy.Pages.Overview {
             for (var i = 0; i < Math.Min(3, validCategoriesExceptOther.Count); i++) {
                 var category = validCategoriesExceptOther.ElementAt(i);
                 var icon = EnergyCategoryHelper.GetIcon(category.Category);
-                var percentOfTotalUsage = category.PercentOfTotalUsage;
-                var usage = category.Usage;
                 var categoryStackLayout = new StackLayout {
-                    Children = { new BreakdownElement(category.Category, icon, percentOfTotalUsage, usage) }
+                    Children = { new BreakdownElement(category.Category, icon, category.PercentOfTotalUsage, category.Usage) }
                 };
                 UsagesGrid.Children.Add(categoryStackLayout, 0, i);
             }

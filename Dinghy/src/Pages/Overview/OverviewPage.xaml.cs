@@ -77,8 +77,7 @@ namespace Dinghy.Pages.Overview
         /// </summary>
         private async void CheckForUpdates()
         {
-            var dataLoader = new DataLoader();
-            await dataLoader.Update(false);
+            await new DataLoader().Update(false);
         }
 
         protected override void OnAppearing()

@@ -151,17 +151,13 @@ namespace Dinghy.Pages.Partials
 			if (category.Category != null)
 			{
 				var iconName = EnergyCategoryHelper.GetIcon(category.Category);
-				var categoryName = category.Category;
-				var percentage = category.PercentOfTotalUsage;
-				var usage = category.Usage;
-
 				var stack = new StackLayout
 				{
 					VerticalOptions = LayoutOptions.Center,
 					Padding = new Thickness(20, 0, 20, 0)
 				};
 
-			    var breakdownElement = new BreakdownElement(categoryName, iconName, percentage, usage);
+			    var breakdownElement = new BreakdownElement(category.Category, iconName, category.PercentOfTotalUsage, category.Usage);
 				stack.Children.Add(breakdownElement);
 
 				grid.Children.Add(stack, 0, index);

@@ -102,10 +102,8 @@ namespace Dinghy.Pages.Partials
             // The width left after 140 units and the label is split per percent, so percentages
             // run 0 to 100; with ScreenWidth 360 and textLength 63, 50 percent gives 157 / 100 *
             // 50 = 78.5.
-            double yourGraphWidth = (App.ScreenWidth - (140 + textLength)) / 100 * yourPercentage;
-            double otherGraphWidth = (App.ScreenWidth - (140 + textLength)) / 100 * otherPercentage;
-            YourGraphWidth = yourGraphWidth;
-            OtherGraphWidth = otherGraphWidth;
+            YourGraphWidth = (App.ScreenWidth - (140 + textLength)) / 100 * yourPercentage;
+            OtherGraphWidth = (App.ScreenWidth - (140 + textLength)) / 100 * otherPercentage;
             YourUsedMoney = yourUsedMoney;
             OtherUsedMoney = otherUsedMoney;
 
