@@ -284,35 +284,35 @@ namespace Dinghy.Pages.Comparison
 
             // Average consumption is scaled to a week and to thousands: an average of 1500 gives
             // 1500 * 7 / 1000 = 10.5, which rounds to 10 (banker's rounding to even).
-            var watT = Math.Round(((comparison.AverageConsumption * 7) / 1000));
-            var watTAllOthers = Math.Round(((comparison.AverageConsumptionAllOthers * 7) / 1000));
+            var weeklyKwh = Math.Round(((comparison.AverageConsumption * 7) / 1000));
+            var weeklyKwhAllOthers = Math.Round(((comparison.AverageConsumptionAllOthers * 7) / 1000));
             // Bands are checked from highest to lowest percentile, so order matters: 80 and up is
             // the worst face, below 20 the best. The two worst bands show 100 - percentileFrom,
             // e.g. 85 gives 15; the two best show percentileTo.
             if (percentileFrom >= 80)
             {
                 WhatSmile = "sur";
-                YouUsedLessText = string.Format(AppResources.ConsumptionAngryText, (100 - percentileFrom).ToString(), watT, watTAllOthers);
+                YouUsedLessText = string.Format(AppResources.ConsumptionAngryText, (100 - percentileFrom).ToString(), weeklyKwh, weeklyKwhAllOthers);
             }
             else if (percentileFrom >= 60)
             {
                 WhatSmile = "litt";
-                YouUsedLessText = string.Format(AppResources.ConsumptionLittleAngryText, (100 - percentileFrom).ToString(), watT, watTAllOthers);
+                YouUsedLessText = string.Format(AppResources.ConsumptionLittleAngryText, (100 - percentileFrom).ToString(), weeklyKwh, weeklyKwhAllOthers);
             }
             else if (percentileFrom >= 40)
             {
                 WhatSmile = "like";
-                YouUsedLessText = string.Format(AppResources.ConsumptionAverageText, watT, watTAllOthers);
+                YouUsedLessText = string.Format(AppResources.ConsumptionAverageText, weeklyKwh, weeklyKwhAllOthers);
             }
             else if (percentileFrom >= 20)
             {
                 WhatSmile = "glad";
-                YouUsedLessText = string.Format(AppResources.ConsumptionHappyText, percentileTo.ToString(), watT, watTAllOthers);
+                YouUsedLessText = string.Format(AppResources.ConsumptionHappyText, percentileTo.ToString(), weeklyKwh, weeklyKwhAllOthers);
             }
             else
             {
                 WhatSmile = "veldig";
-                YouUsedLessText = string.Format(AppResources.ConsumptionVeryHappyText, percentileTo.ToString(), watT, watTAllOthers);
+                YouUsedLessText = string.Format(AppResources.ConsumptionVeryHappyText, percentileTo.ToString(), weeklyKwh, weeklyKwhAllOthers);
             }
         }
 

@@ -57,12 +57,11 @@ namespace Dinghy.Pages.News
 
                 // Two items per row, filled left to right. For example, i = 5 gives row 2 (5 / 2)
                 // and column 1 (5 % 2).
-                int xCord = (i / 2);
-                int yCord = (i % 2);
+                int row = i / 2;
+                int column = i % 2;
 
-                // Grid.Children.Add takes the column before the row, so yCord is the column and
-                // xCord is the row.
-                grid.Children.Add(stackLayout, yCord, xCord);
+                // Grid.Children.Add takes the column before the row.
+                grid.Children.Add(stackLayout, column, row);
 
                 i++;
             }

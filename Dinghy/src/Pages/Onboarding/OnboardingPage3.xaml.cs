@@ -58,8 +58,8 @@ namespace Dinghy.Pages.Onboarding
 
         async void NextOnboarding(object sender, EventArgs e)
         {
-            var onBoardingHeatningSelected = MainHeatingSelected.GetSelectedElement();
-            if (onBoardingHeatningSelected == HeatingTypeEnum.Empty)
+            var mainHeatingSelected = MainHeatingSelected.GetSelectedElement();
+            if (mainHeatingSelected == HeatingTypeEnum.Empty)
             {
                 // User has not selected a heating option
                 ErrorMessage = AppResources.EnterAllFieldsError;
@@ -68,13 +68,13 @@ namespace Dinghy.Pages.Onboarding
 
             // Passes both the full set of heating options and the chosen main type to the next
             // step.
-            await Navigation.PushAsync(new OnboardingPage4(_type, _size, _numberLiving, _heating, onBoardingHeatningSelected));
+            await Navigation.PushAsync(new OnboardingPage4(_type, _size, _numberLiving, _heating, mainHeatingSelected));
 
 			// The event is only tracked after the push has completed.
 			GASCall.Track_App_Event(
 				GAEventCategory.ButtonPress,
 				"Onboarding side 2 Hovedoppvarming",
-				onBoardingHeatningSelected.ToString());
+				mainHeatingSelected.ToString());
         }
 
         async void JumpToNextEmpty(object sender, System.EventArgs e)

@@ -234,13 +234,13 @@ namespace Dinghy.Pages.Overview
             }
 
             var monthsToGet = Math.Min(currentYearItems + previousYearItems, numberOfMonthsToShow);
-            var monthDatesPreviousYear = new List<KeyValuePair<DateTime, double>>();
+            var monthDates = new List<KeyValuePair<DateTime, double>>();
             if (showPreviousYear)
             {
                 // Takes the last (monthsToGet - currentYearItems) months of last year. For
                 // example, 3 current entries and 5 to show means months > 10, which are Nov and
                 // Dec.
-                monthDatesPreviousYear.AddRange(PreviousYearCost.Consumption
+                monthDates.AddRange(PreviousYearCost.Consumption
                     .Where(date => date.Key.Month > 12 - (monthsToGet - currentYearItems)).OrderBy(
                         date => date
                             .Key.Month)); //filter on selected amount of consumptions in relation to the amount in the current year
@@ -248,11 +248,11 @@ namespace Dinghy.Pages.Overview
 
             // Keeps months within monthsToGet of the current UTC month. For example, in August
             // with 5 to show, the months kept are > 3, i.e. April to August.
-            monthDatesPreviousYear.AddRange(CurrentYearCost.Consumption
+            monthDates.AddRange(CurrentYearCost.Consumption
                 .Where(date => date.Key.Month > currentMonth - monthsToGet)
                 .OrderBy(date => date.Key.Month));
 
-            return monthDatesPreviousYear;
+            return monthDates;
         }
 
         protected override async void OnPropertyChanged(string propertyName = null)
@@ -322,10 +322,10 @@ namespace Dinghy.Pages.Overview
                 // other shape throws on the casts.
                 foreach (var page in ((AppNavigationPage) Application.Current.MainPage).Children)
                 {
-                    var _page = ((NavigationPage) page).CurrentPage;
-                    if (_page is OverviewPage)
+                    var currentPage = ((NavigationPage) page).CurrentPage;
+                    if (currentPage is OverviewPage)
                     {
-                        ((OverviewPage) _page).TabChangedEvent(new object(), new StringEvent("Areas"));
+                        ((OverviewPage) currentPage).TabChangedEvent(new object(), new StringEvent("Areas"));
                     }
                 }
             }

@@ -65,7 +65,7 @@ namespace Dinghy.Pages.Overview
             InitializeComponent();
             BindingContext = this;
             // Not awaited, so the fetching notice shows until both requests finish.
-            IntializeAPI();
+            InitializeApi();
         }
 
         async void UsageUntilNowTapped(object sender, EventArgs e)
@@ -77,7 +77,7 @@ namespace Dinghy.Pages.Overview
             await Navigation.PushPopupAsync(_modal, true);
         }
 
-        async void IntializeAPI()
+        async void InitializeApi()
         {
             // Must exist before the first fetch, since GetTotalUsage uses it.
             _dock = new DockProvider();

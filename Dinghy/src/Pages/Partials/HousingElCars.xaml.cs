@@ -67,13 +67,13 @@ namespace Dinghy.Pages.Partials
                     break;
             }
             // The field is updated after painting. For NumberEnum.Empty no case matches, so no tile
-            // changes, but the field still becomes None.
+            // changes, but the field still becomes Empty.
             _selectedElement = num;
         }
 
         /// <summary>
         /// This restores only the tile recorded in _selectedElement to the unselected look that the
-        /// XAML also sets at start. When nothing is selected (None) it does nothing.
+        /// XAML also sets at start. When nothing is selected (Empty) it does nothing.
         /// </summary>
         private void DeSelectAll()
         {

@@ -53,7 +53,7 @@ namespace Dinghy.Pages.Partials
             // Clears every tile first, because the checks below only highlight. Without this, a
             // tile selected under the previous options would stay highlighted even when its new
             // flag is false.
-            DeselectedAllElements();
+            DeselectAllElements();
 
             if (options.ElectricRadiators)
                 SetSelectedElement(HeatingTypeEnum.ElectricRadiators);
@@ -74,7 +74,7 @@ namespace Dinghy.Pages.Partials
                 SetSelectedElement(HeatingTypeEnum.OilFurnaces);
         }
 
-        void DeselectedAllElements()
+        void DeselectAllElements()
         {
             // Walks every enum member, but only members with a case in DeselectElement are
             // affected. A new heating type needs a case in both switches, a flag check in

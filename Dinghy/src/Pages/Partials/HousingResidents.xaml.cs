@@ -73,7 +73,7 @@ namespace Dinghy.Pages.Partials
 				}
 			}
 
-			// Stored even for None or an unlisted value, which highlights nothing; the field stays
+			// Stored even for Empty or an unlisted value, which highlights nothing; the field stays
 			// the one record of which cell is painted.
 			_selectedElement = num;
 		}

@@ -25,22 +25,21 @@ namespace Dinghy.Pages.Partials
             return _selectedElement;
         }
 
-        private void SetSelectedElement(YesNoEnum numLiving)
+        private void SetSelectedElement(YesNoEnum choice)
         {
-            // One is the Yes tile and Two the No tile; any other value is only stored, with no
-            // tile highlighted.
-            switch (numLiving)
+            // Any value other than Yes or No is only stored, with no tile highlighted.
+            switch (choice)
             {
                 case YesNoEnum.Yes:
-                    One.BackgroundColor = Color.White;
+                    Yes.BackgroundColor = Color.White;
                     YesLabel.TextColor = DinghyColors.ChooserText;
                     break;
                 case YesNoEnum.No:
-                    Two.BackgroundColor = Color.White;
+                    No.BackgroundColor = Color.White;
                     NoLabel.TextColor = DinghyColors.ChooserText;
                     break;
             }
-            _selectedElement = numLiving;
+            _selectedElement = choice;
         }
 
         private void DeSelectAll()
@@ -49,11 +48,11 @@ namespace Dinghy.Pages.Partials
             switch (_selectedElement)
             {
                 case YesNoEnum.Yes:
-                    One.BackgroundColor = DinghyColors.TransparentBlue;
+                    Yes.BackgroundColor = DinghyColors.TransparentBlue;
                     YesLabel.TextColor = Color.White;
                     break;
                 case YesNoEnum.No:
-                    Two.BackgroundColor = DinghyColors.TransparentBlue;
+                    No.BackgroundColor = DinghyColors.TransparentBlue;
                     NoLabel.TextColor = Color.White;
                     break;
             }

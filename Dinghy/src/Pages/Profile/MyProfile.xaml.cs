@@ -14,7 +14,7 @@ namespace Dinghy.Pages.Profile
     public partial class MyProfile : BaseContentPage
     {
         private string _userFullname;
-        private string _userAdress;
+        private string _userAddress;
         private string _meterId;
         private string _houseHoldTypeImage;
         private string _updatedLast;
@@ -31,10 +31,10 @@ namespace Dinghy.Pages.Profile
 
         public string UserAddress
         {
-            get { return _userAdress; }
+            get { return _userAddress; }
             set
             {
-                _userAdress = value;
+                _userAddress = value;
                 OnPropertyChanged("UserAddress");
             }
         }

@@ -9,7 +9,7 @@ namespace Dinghy.Pages.Profile
 	public partial class UserInfo : BaseContentPage
 	{
 		private string _userFullname;
-		private string _userAdress;
+		private string _userAddress;
 		private string _meterId;
 		private string _userPhoneNumber;
 		private string _userCustomerNumber;
@@ -36,8 +36,8 @@ namespace Dinghy.Pages.Profile
 		}
 
 		public string UserAddress { 
-			get { return _userAdress; }
-			set { _userAdress = value; OnPropertyChanged("UserAddress"); } 
+			get { return _userAddress; }
+			set { _userAddress = value; OnPropertyChanged("UserAddress"); } 
 		}
 
 		public string UserFullname { 
