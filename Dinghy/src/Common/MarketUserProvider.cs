@@ -32,11 +32,10 @@ namespace Dinghy.Common
             private set
             {
                 _customer = value;
-                // An id with this prefix is replaced by "68063", which is the same as
-                // HouseholdIds.A.
+                // An id with this prefix is replaced by HouseholdIds.A.
                 if (Customer != null && Customer.HouseholdId.StartsWith("garranor", StringComparison.CurrentCulture))
                 {
-                    Customer.HouseholdId = "68063";
+                    Customer.HouseholdId = HouseholdIds.A;
                 }
 
                 // Every assignment of a customer starts a data reload.

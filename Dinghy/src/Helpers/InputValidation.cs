@@ -1,4 +1,5 @@
 using System.Text.RegularExpressions;
+using Dinghy.Common;
 
 namespace Dinghy.Helpers {
     public class InputValidation {
@@ -42,17 +43,17 @@ namespace Dinghy.Helpers {
         }
 
         /// <summary>
-        /// Only the exact codes listed below are accepted. Null or empty is rejected.
+        /// Only the exact codes in HouseholdIds are accepted. Null or empty is rejected.
         /// </summary>
         public static bool IsValidHouseholdId(string accesscode) {
             if (string.IsNullOrEmpty(accesscode))
                 return false;
 
-            if (accesscode.Equals("68063") ||
-                accesscode.Equals("96745") ||
-                accesscode.Equals("237749") ||
-                accesscode.Equals("376939") ||
-                accesscode.Equals("395378"))
+            if (accesscode.Equals(HouseholdIds.A) ||
+                accesscode.Equals(HouseholdIds.C) ||
+                accesscode.Equals(HouseholdIds.D) ||
+                accesscode.Equals(HouseholdIds.E) ||
+                accesscode.Equals(HouseholdIds.F))
                 return true;
 
             return false;
