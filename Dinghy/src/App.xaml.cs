@@ -69,7 +69,7 @@ namespace Dinghy
             LoginHelper.RedirectToLoginOrMainPage();
         }
 
-        protected override async void OnStart()
+        protected override void OnStart()
         {
             
         }

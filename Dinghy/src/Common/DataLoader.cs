@@ -56,48 +56,48 @@ namespace Dinghy.Common {
         /// with data has moved forward. LastRun is stamped even when nothing was fetched.
         /// </summary>
         private async Task<bool> RunUpdate() {
-            bool _updateWasRan = false;
+            bool updateRan = false;
             var storedCurrent = DateTimeHelper.CurrentDay;
 
             await FindLatestDay();
 
             if (LastRun == default(DateTime)) {
                 await FetchData(true);
-                _updateWasRan = true;
+                updateRan = true;
             } else if (DateTimeHelper.CurrentDay > storedCurrent) { //If it returned a new day.
                 await FetchData(false);
-                _updateWasRan = true;
+                updateRan = true;
             }
 
             LastRun = DateTime.UtcNow;
 
-            return _updateWasRan;
+            return updateRan;
         }
 
         /**
          * Finds the newest date with consumption for the year in question and assigns the current day
-         * to be that month. This mut be cached yearly, monthly and daily.
+         * to be that month. This must be cached yearly, monthly and daily.
          */
         private async Task FindLatestDay() {
             var searchYear = DateTime.UtcNow.Year;
-            var bc = await _dockProvider.GetYearlyConsumption(MarketUserProvider.Customer.HouseholdId, "cost", searchYear, false);
+            var yearly = await _dockProvider.GetYearlyConsumption(MarketUserProvider.Customer.HouseholdId, "cost", searchYear, false);
 
             // This walks back a year at a time while the response is not OK. It gives up without
             // touching CurrentDay once the year before the one being searched is earlier than
             // 2017.
-            while (bc.StatusCode != HttpStatusCode.OK) {
+            while (yearly.StatusCode != HttpStatusCode.OK) {
                 searchYear--;
                 if (searchYear - 1 < 2017) {
                     return;
                 }
-                bc = await _dockProvider.GetYearlyConsumption(MarketUserProvider.Customer.HouseholdId, "cost", searchYear, false);
+                yearly = await _dockProvider.GetYearlyConsumption(MarketUserProvider.Customer.HouseholdId, "cost", searchYear, false);
             }
 
             // The latest month key of the found year decides which month to query for the latest
             // day.
-            var latestMonth = bc.Data.Consumption.Keys.Max();
+            var latestMonth = yearly.Data.Consumption.Keys.Max();
 
-            if (bc.StatusCode == HttpStatusCode.OK) {
+            if (yearly.StatusCode == HttpStatusCode.OK) {
                 var monthly = await _dockProvider.GetMonthlyConsumption(MarketUserProvider.Customer.HouseholdId, "cost", latestMonth.Year, latestMonth.Month, false);
                 // A month that answers with no data leaves CurrentDay as it is.
                 if (monthly.StatusCode == HttpStatusCode.OK && monthly.Data?.Consumption?.Count > 0)

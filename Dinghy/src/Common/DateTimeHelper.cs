@@ -62,9 +62,8 @@ namespace Dinghy.Common
                     return (DateTime)_currentDay;
                 }
                 var today = DateTime.UtcNow;
-                // Only the first of January maps to the previous year; both sides of the condition
-                // test the same day.
-                if (today.Month == 1 && (today.Day == 1 || today.Day == 1))
+                // Only the first of January maps to the previous year.
+                if (today.Month == 1 && today.Day == 1)
                 {
                     return today.AddYears(-1);
                 }

@@ -11,8 +11,7 @@ namespace Dinghy.Helpers
         /// <summary>
         /// The first two characters of PercentileFrom are skipped before parsing, e.g. "XX65" reads
         /// as 65 and gives smiley 4. A failed parse leaves 0, giving smiley 1; only a negative
-        /// parsed value reaches the smiley 3 fallback. PercentileTo and the averages do not affect
-        /// the result.
+        /// parsed value reaches the smiley 3 fallback. PercentileTo does not affect the result.
         /// </summary>
         public static string GetSmileyIcon(ComparisonObject comparison)
         {
@@ -20,10 +19,6 @@ namespace Dinghy.Helpers
             var percentileTo = 0;
             Int32.TryParse(comparison.PercentileFrom.Substring(2), out percentileFrom);
             Int32.TryParse(comparison.PercentileTo.Substring(2), out percentileTo);
-
-            var averageConsumption = Math.Round(comparison.AverageConsumption / 1000.0, 2);
-            var averageConsumptionAllOthers = Math.Round(comparison.AverageConsumptionAllOthers / 1000.0, 2);
-
 
             if (percentileFrom >= 80)
             {

@@ -35,7 +35,7 @@ namespace Dinghy.Pages.News
             get { return _newsElement.Content; }
         }
 
-        async void ReadMore(object sender, EventArgs e)
+        void ReadMore(object sender, EventArgs e)
         {
             // WebSiteLink must be an absolute URI, or new Uri throws.
             Device.OpenUri(new Uri(_newsElement.WebSiteLink));

@@ -250,17 +250,17 @@ namespace Dinghy.Pages.Specified
     {
         protected override void GetData()
         {
-            string monthName1 = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(currentDate.Month);
-            string monthName2 = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(previousDate.Month);
-            currentSeries.Title = string.Format("{0} {1}", StringHelper.Capitalize(monthName1), currentDate.Year);
-            previousSeries.Title = string.Format("{0} {1}", StringHelper.Capitalize(monthName2), previousDate.Year);
+            string currentMonthName = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(currentDate.Month);
+            string previousMonthName = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(previousDate.Month);
+            currentSeries.Title = string.Format("{0} {1}", StringHelper.Capitalize(currentMonthName), currentDate.Year);
+            previousSeries.Title = string.Format("{0} {1}", StringHelper.Capitalize(previousMonthName), previousDate.Year);
 
-            int lastDay1 = DateTime.DaysInMonth(currentDate.Year, currentDate.Month);
-            int lastDay2 = DateTime.DaysInMonth(previousDate.Year, previousDate.Month);
+            int currentLastDay = DateTime.DaysInMonth(currentDate.Year, currentDate.Month);
+            int previousLastDay = DateTime.DaysInMonth(previousDate.Year, previousDate.Month);
 
             // The longer of the two months sets the number of categories, so both periods fit on
             // one axis.
-            int last = Math.Max(lastDay1, lastDay2);
+            int last = Math.Max(currentLastDay, previousLastDay);
 
             for (int i = 1; i <= last; i++)
             {

@@ -94,14 +94,12 @@ namespace Dinghy.Pages.Specified
             }
         }
 
-        private List<string> _currentPickerList;
         private readonly Modal _modal;
         private readonly DockProvider _dock;
         private Partials.TabButtons _tabButtons;
         private Button _dayButton;
         private Button _monthButton;
         private Button _yearButton;
-        private Partials.UnderlinePicker _underlinePicker;
         private int _renderCount;
 
         private string _errorMessage;
